@@ -89,7 +89,6 @@ namespace Agent
                 option.Environment = "prod";
                 option.IsGlobalModeEnabled = true;
                 option.SampleRate = 1;
-                option.AddDiagnosticSourceIntegration();
                 option.StackTraceMode = Sentry.StackTraceMode.Enhanced;
                 option.DiagnosticLevel = Sentry.SentryLevel.Debug;
                 option.DiagnosticLogger = new Sentry.Infrastructure.TraceDiagnosticLogger(Sentry.SentryLevel.Debug); // This ensures you see our SDK's debug logs in the Output Window in Visual Studio
