@@ -604,7 +604,7 @@ namespace Agent
 
                             switch (pen.state)
                             {
-                                case SollaTro.CONNETCTION_STATE.DISCONNECTED:
+                                case SollaTro.CONNETCTION_STATE.WAITING:
                                     if (UserDisconnectPenMacList.ContainsKey(pen.mac))
                                     {
                                         if (UserDisconnectPenMacList[pen.mac] + 30000 < DateTimeOffset.Now.ToUnixTimeMilliseconds())
@@ -827,7 +827,7 @@ namespace Agent
             {
                 if (pen.isConnected)
                 {
-                    if (pen.type == SollaTro.TYPE.AUDIO)
+                    if (pen.type == SollaTro.TYPE.BT)
                     {
                         pen.Disconnect(true);
                         isDisconnected = true;
@@ -1273,7 +1273,7 @@ namespace Agent
                         insertNotesCommand.Parameters[4].Value = noteBook.Updated.ToString();
                         insertNotesCommand.Parameters[5].Value = noteBook.Title;
                         insertNotesCommand.Parameters[6].Value = noteBook.AppVersion;
-                        insertNotesCommand.Parameters[7].Value = noteBook.isEvvovex ? 1 : 0;
+                        insertNotesCommand.Parameters[7].Value = noteBook.isMoleskine ? 1 : 0;
                         insertNotesCommand.Parameters[8].Value = noteBook.ZipFile;
                         insertNotesCommand.Parameters[9].Value = noteBook.ZipFileSize.ToString();
                         insertNotesCommand.Parameters[10].Value = noteBook.Thumbnail;
@@ -1376,7 +1376,7 @@ namespace Agent
                             insertNotesCommand.Parameters[4].Value = noteBook.Updated.ToString();
                             insertNotesCommand.Parameters[5].Value = noteBook.Title;
                             insertNotesCommand.Parameters[6].Value = noteBook.AppVersion;
-                            insertNotesCommand.Parameters[7].Value = noteBook.isEvvovex ? 1 : 0;
+                            insertNotesCommand.Parameters[7].Value = noteBook.isMoleskine ? 1 : 0;
                             insertNotesCommand.Parameters[8].Value = noteBook.ZipFile;
                             insertNotesCommand.Parameters[9].Value = noteBook.ZipFileSize.ToString();
                             insertNotesCommand.Parameters[10].Value = noteBook.Thumbnail;
@@ -1440,7 +1440,7 @@ namespace Agent
         {
             var updater = new LiveUpdater();
             updater.SetNotice();
-            if (updater.UpgradeIfRequired())
+            if (updater.UpgradeIfRequired(false))
             {
                 return true;
             }

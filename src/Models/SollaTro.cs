@@ -1,7 +1,5 @@
 using Melrirel.Net;
 using Melrirel.Net.Bluetooth;
-using Melrirel.Net.Filter;
-using NeoscreenProjection.cords;
 using System;
 using System.Windows.Forms;
 using System.Timers;
@@ -13,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BrareNor.Util;
 using Melrirel.Net.HID;
-using NUni = BrareNor.NUni;
 
 namespace Agent.Models
 {
@@ -877,7 +874,7 @@ namespace Agent.Models
                         && Panels.RightPenDetailPanel.GetInstance().GetDisplayMac() == mac
                     )
                     {
-                        MainFrm.GetInstance().SetState(MainFrm.STATE.DASHBOARD);
+                        MainFrm.GetInstance().SetState((int)MainFrm.MENU.BTN_PEN);
                     }
                     Panels.RightPenPanel.GetInstance().SetPenList();
                 }

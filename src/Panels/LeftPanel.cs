@@ -3,7 +3,7 @@ using Agent.Panels;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using static Agent.Main.MainFrm;
+using static Agent.MainFrm;
 
 namespace Agent.Panels
 {

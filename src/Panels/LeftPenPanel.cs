@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using static Agent.Main.MainFrm;
+using static Agent.MainFrm;
 
 namespace Agent.Panels
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using static Agent.Main.MainFrm;
+using static Agent.MainFrm;
 
 namespace Agent.Panels
 {

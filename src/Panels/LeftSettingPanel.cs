@@ -3,9 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Agent.Models;
-using Agent.Platform.Device;
 using Agent.Properties;
-using Agent.UI.Dialog;
 
 namespace Agent.Panels
 {

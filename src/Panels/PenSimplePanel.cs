@@ -1,4 +1,3 @@
-using Agent.BLE;
 using Agent.Models;
 using System;
 using System.Drawing;
@@ -140,15 +139,15 @@ namespace Agent.Panels
         private void btnDisconnect_Click(object sender, EventArgs e)
         {
             // The disconnect runs only after the user confirms. The main view then returns to the
-            // connect state.
+            // pen list.
             if (MainFrm.GetInstance().MessageBoxShow(Str.DLG_DlgDisconnect, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 this.data.Disconnect(false);
 
                 if (Settings.Instance.CanNotifyOnConnect)
-                    MainFrm.GetInstance().ShowNotification(Str.DLG_Disconnected, interval: 3000);
+                    MainFrm.GetInstance().ShowNotification(Str.DLG_Disconnected, time: 3000);
 
-                MainFrm.GetInstance().SetState(MainFrm.STATE.CONNECT);
+                MainFrm.GetInstance().SetState((int)MainFrm.MENU.BTN_PEN);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Agent.Platform.Device;
 using Agent.Models;
 
 namespace Agent.Panels

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Agent.Dialogs;
 using Agent.Models;
-using Agent.UI;
 using BrareNor.Util;
 
 namespace Agent.Panels

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Agent.Models;
-using Agent.Platform.Device;
 using Agent.Properties;
 
 namespace Agent.Panels
