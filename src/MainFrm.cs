@@ -1920,11 +1920,11 @@ namespace Agent
                     dotStroke.dataPointer = 1;
 
                     byte[] dots = (byte[])stroke["dots"];
-                    for (int i = 0; i < dotStroke.dotSize - 1; i++)
+                    for (int i = 0; i < dotStroke.dotSize; i++)
                     {
                         CDot dot = new CDot();
-                        dot.deltaTime = BitConverter.ToInt16(dots, i * 17);
-                        dot.fForce = BitConverter.ToSingle(dots, i * 17 + 2);
+                        dot.Timestamp = (i == 0 ? dotStroke.downtime : dotStroke.dots[i - 1].Timestamp) + BitConverter.ToInt16(dots, i * 17);
+                        dot.Force = (int)Math.Round(BitConverter.ToSingle(dots, i * 17 + 2) * dotStroke.maxForce);
                         dot.X = BitConverter.ToSingle(dots, i * 17 + 6);
                         dot.Y = BitConverter.ToSingle(dots, i * 17 + 10);
                         dot.TiltX = dots[i * 17 + 14];

@@ -349,28 +349,28 @@ namespace Agent.Panels
                 switch (Settings.Instance.SyncErrorCode)
                 {
                     case 1:
-                        labelSyncError.Text = Str.SYNC_ErrorNetwork ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorGuest ?? "";
                         break;
                     case 2:
-                        labelSyncError.Text = Str.SYNC_ErrorSession ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorNetwork ?? "";
                         break;
                     case 4:
-                        labelSyncError.Text = Str.SYNC_ErrorServerComm ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorSession ?? "";
                         break;
                     case 8:
-                        labelSyncError.Text = Str.SYNC_ErrorServer ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorServerComm ?? "";
                         break;
                     case 16:
-                        labelSyncError.Text = Str.SYNC_ErrorSrtokeDownload ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorServer ?? "";
                         break;
                     case 32:
-                        labelSyncError.Text = Str.SYNC_ErrorFileDownload ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorSrtokeDownload ?? "";
                         break;
                     case 64:
-                        labelSyncError.Text = Str.SYNC_ErrorSrtokeUpload ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorFileDownload ?? "";
                         break;
                     case 128:
-                        labelSyncError.Text = Str.SYNC_ErrorFileUpload ?? "";
+                        labelSyncError.Text = Str.SYNC_ErrorSrtokeUpload ?? "";
                         break;
                     case 256:
                         labelSyncError.Text = Str.SYNC_ErrorFileUpload ?? "";
