@@ -1584,7 +1584,7 @@ namespace Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Stroke uploading failed. Network problem is the most common cause. Please try again..
+        ///   Looks up a localized string similar to Stroke downloading failed. Network problem is the most common cause. Please try again..
         /// </summary>
         internal static string SYNC_ErrorSrtokeDownload {
             get {
@@ -1593,7 +1593,7 @@ namespace Agent {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Stroke downloading failed. Network problem is the most common cause. Please try again..
+        ///   Looks up a localized string similar to Stroke uploading failed. Network problem is the most common cause. Please try again..
         /// </summary>
         internal static string SYNC_ErrorSrtokeUpload {
             get {
