@@ -453,6 +453,10 @@ namespace Agent.Models
             if (myPlate.Key != null)
             {
                 stroke.Clear();
+                stroke.section = args.Dot.Section;
+                stroke.owner = args.Dot.Owner;
+                stroke.book = args.Dot.Note;
+                stroke.page = args.Dot.Page;
                 isNotePlate = true;
                 driverScaleW = myPlate.Value.w;
                 driverScaleH = myPlate.Value.h;

@@ -1,0 +1,31 @@
+// Stand-in for the pen maker's SDK (outside code): the client/controller interfaces and the
+// protocol enum, with only the members this project calls.
+using System.Threading.Tasks;
+
+namespace Melrirel.Net
+{
+    /// <summary>A link to one pen (Bluetooth here, a serial dongle in src's HIDPenClient).</summary>
+    public interface IPenClient
+    {
+        IPenController PenController { get; set; }
+        bool Alive { get; }
+        string Name { get; set; }
+        void Write(byte[] data);
+        void Read();
+        bool bind();
+        Task Unbind();
+    }
+
+    /// <summary>The pen-side logic a client hands its traffic to.</summary>
+    public interface IPenController
+    {
+        IPenClient PenClient { get; set; }
+        Protocols Protocol { get; set; }
+        void OnDataReceived(byte[] buff);
+    }
+
+    public enum Protocols
+    {
+        V1, V2
+    }
+}
