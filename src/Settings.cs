@@ -43,7 +43,7 @@ namespace Agent
         public static Settings Instance { get; } = new Settings();
 
         public SETTING_LANGUAGE Language = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "ko" ? SETTING_LANGUAGE.Korean : SETTING_LANGUAGE.English;
-        public string SaveLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PenManager");
+        public string SaveLocation;
 
         public Session CurrentAccount;
         public List<Session> Accounts = new List<Session>();
@@ -126,11 +126,6 @@ namespace Agent
         public void Deserialize(string json)
         {
             JsonConvert.PopulateObject(json, this, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
-
-            if (Accounts == null)
-            {
-                Accounts = new List<Session>();
-            }
 
             // A sync that was running when the file was written did not survive the restart.
             if (SyncState == -1)

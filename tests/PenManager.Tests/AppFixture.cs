@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Agent;
+using Xunit;
+
+namespace PenManager.Tests
+{
+    /// <summary>
+    /// Starts the program as Program.Main does, on its own UI thread, with its save location and
+    /// the stand-in pens file in a fresh folder; the tests then drive it through its own controls.
+    /// </summary>
+    public class AppFixture : IDisposable
+    {
+        public static readonly string Top = FindTop();
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid().ToString("N"));
+        public readonly string SettingsFile = Path.Combine(Application.StartupPath, "settings");
+        public MainFrm Main => MainFrm.GetInstance();
+
+        public AppFixture()
+        {
+            Directory.CreateDirectory(Dir);
+            File.Copy(Path.Combine(Top, "stubs", "pens.json"), Path.Combine(Dir, "pens.json"));
+            Environment.SetEnvironmentVariable("PEN_STUB_FILE", Path.Combine(Dir, "pens.json"));
+            File.Delete(SettingsFile);
+            Settings.Instance.SaveLocation = Path.Combine(Dir, "save");
+
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    typeof(MainFrm).Assembly.EntryPoint.Invoke(null, null);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Program.Main ended: " + ex);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            // MainFrm.GetInstance() would make the form on this thread, so wait on its field.
+            FieldInfo instance = typeof(MainFrm).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            WaitFor(() => instance.GetValue(null) is MainFrm m && m.IsHandleCreated && m.mDriver != null, 60);
+        }
+
+        public void Dispose()
+        {
+            UI(() => Main.Logout(false));
+        }
+
+        public T UI<T>(Func<T> f) => (T)Main.Invoke(f);
+
+        public void UI(Action a) => Main.Invoke(a);
+
+        /// <summary>Raises the control's Click on the UI thread, as a mouse click would.</summary>
+        public void Click(Control c) => UI(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty }));
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            Type t = target as Type ?? target.GetType();
+            return t.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .Invoke(target is Type ? null : target, args);
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            Type t = target.GetType();
+            while (t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance) == null)
+                t = t.BaseType;
+            return (T)t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+        }
+
+        public static void WaitFor(Func<bool> done, int seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("condition not met in " + seconds + " s");
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>The first open form of the type, once it is shown.</summary>
+        public static T Open<T>(int seconds = 30) where T : Form
+        {
+            T found = null;
+            WaitFor(() =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f is T t && f.Visible)
+                        found = t;
+                }
+                return found != null;
+            }, seconds);
+            return found;
+        }
+
+        private static string FindTop()
+        {
+            string d = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(d, "stubs", "pens.json")))
+                d = Path.GetDirectoryName(d.TrimEnd('/'));
+            return d;
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}
