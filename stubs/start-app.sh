@@ -6,7 +6,7 @@ set -euo pipefail
 top=$(cd "$(dirname "$0")/.." && pwd)
 bash "$top/stubs/servers/start.sh"
 dotnet build "$top/src/PenManager.csproj" -nologo -v q
-export PATH="$top/stubs/bin:$PATH" MONO_IOMAP=all LD_PRELOAD="$top/stubs/obj/libpangofix.so"
+export PATH="$top/stubs/browser:$PATH" MONO_IOMAP=all LD_PRELOAD="$top/stubs/obj/libpangofix.so"
 cd "$top/src/bin/Debug/net48"
 if [ -n "${DISPLAY:-}" ]; then
     exec mono PenManager.exe "$@"
