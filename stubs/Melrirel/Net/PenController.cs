@@ -19,6 +19,9 @@ namespace Melrirel.Net
         /// <summary>Wrong passwords after which the pen gives up and starts counting anew.</summary>
         private const int MaxRetries = 10;
 
+        /// <summary>Milliseconds each message takes over the link, as a radio's connection interval.</summary>
+        private const int LinkDelay = 10;
+
         public event TypedEventHandler<IPenClient, ConnectedEventArgs> Connected;
         public event TypedEventHandler<IPenClient, object> Disconnected;
         public event TypedEventHandler<IPenClient, PasswordRequestedEventArgs> PasswordRequested;
@@ -48,7 +51,7 @@ namespace Melrirel.Net
             Console.WriteLine("PenController: " + buff.Length + " bytes from a dongle, not read by this stand-in");
         }
 
-        /// <summary>Queues work on the link; each piece runs after the one before.</summary>
+        /// <summary>Queues work on the link; each piece runs after the one before, LinkDelay later.</summary>
         private void Post(Action action)
         {
             lock (linkLock)
@@ -57,6 +60,7 @@ namespace Melrirel.Net
                 {
                     try
                     {
+                        Thread.Sleep(LinkDelay);
                         action();
                     }
                     catch (Exception e)
