@@ -593,7 +593,9 @@ namespace Agent
 
                 if (File.Exists(img))
                 {
-                    using (Image page = Image.FromFile(img))
+                    // Through a stream: the path keeps the code's backslashes, which only managed file access maps.
+                    using (Stream file = File.OpenRead(img))
+                    using (Image page = Image.FromStream(file))
                     {
                         g.DrawImage(page, 0, 0, width, height);
                     }

@@ -2,7 +2,8 @@
 # Starts the stand-in for the servers Pen Manager talks to (Program.cs here) on 127.0.0.1, ports 443 (https) and 80
 # (http), as root: maps the code's host names to 127.0.0.1 in /etc/hosts, makes a local certificate authority and a
 # certificate for those names, has the system and Mono trust the authority, builds and starts the server in the
-# background and waits until it answers. Running it again while the server answers changes nothing.
+# background and waits until it answers. Running it again while the server answers changes nothing, unless it was started
+# with another settings file: then it is restarted with this one.
 #   stubs/servers/start.sh          start (or keep) the server
 #   stubs/servers/start.sh stop     stop the server that this script started
 # Environment (all optional): PM_SERVERS_SETTINGS (default: settings.json here; read on every request),
@@ -78,7 +79,7 @@ if ! cmp -s "$pki/ca.crt" "$trusted" || [ ! -f "$pki/mono-synced" ] || [ "$pki/c
     touch "$pki/mono-synced"
 fi
 
-if running && answers; then
+if running && answers && [ "$(cat "$run/server.settings" 2>/dev/null)" = "$settings" ]; then
     echo "servers stand-in already running (pid $(cat "$pidfile")); log: $log"
     exit 0
 fi
@@ -89,6 +90,7 @@ echo "--- start $(date -Is)" >>"$log"
 (cd "$run" && exec setsid dotnet "$here/bin/Release/net10.0/PenManagerServers.dll" --settings "$settings" \
     --notes "$here/notes" --data "$data" --cert "$pki/server.crt" --key "$pki/server.key" >>"$log" 2>&1 </dev/null) &
 echo $! >"$pidfile"
+echo "$settings" >"$run/server.settings"
 
 for _ in $(seq 60); do
     if answers; then

@@ -1,0 +1,203 @@
+using System;
+using System.Collections;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Agent;
+using Agent.InkServer;
+using Agent.Models;
+using Agent.Panels;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace PenManager.Tests
+{
+    /// <summary>
+    /// Sign-in, sync, note info and update check against the servers stand-in (stubs/servers).
+    /// </summary>
+    [Collection("App")]
+    public class ServerTests
+    {
+        private readonly AppFixture app;
+
+        public ServerTests(AppFixture app)
+        {
+            this.app = app;
+        }
+
+        [Fact]
+        public void GoogleAndAppleSignInToTheirOwnAccountsAndSignOutShowsTheLoginPanel()
+        {
+            var emails = new string[2];
+            var dbs = new string[2];
+            var handles = new string[2];
+            string[] buttons = { "btnGoogleLogin", "btnAppleLogin" };
+            for (int i = 0; i < 2; i++)
+            {
+                SignIn(buttons[i]);
+                emails[i] = Settings.Instance.CurrentAccount.email;
+                dbs[i] = DbFile();
+                handles[i] = (string)Scalar("SELECT value FROM extra WHERE id = 'handleId'");
+                Assert.Equal(emails[i], app.UI(() => AppFixture.Get<ComboBox>(app.Main, "cbAccount").Items[0]));
+                Assert.Equal(Settings.Instance.DataHandle.ToString(), handles[i]);
+            }
+            Assert.Equal(new[] { "tester@example.com", "apple-tester@example.com" }, emails);
+            Assert.NotEqual(dbs[0], dbs[1]);
+            Assert.NotEqual(handles[0], handles[1]);
+
+            // Sign-out is the account combo's last item.
+            app.UI(() =>
+            {
+                ComboBox cb = AppFixture.Get<ComboBox>(app.Main, "cbAccount");
+                cb.SelectedIndex = cb.Items.Count - 1;
+            });
+            Assert.False(app.Main.isLogin);
+            Assert.True(app.UI(() => LoginPanel.GetInstance().Visible));
+            Assert.DoesNotContain(Settings.Instance.Accounts, a => a.email == emails[1]);
+        }
+
+        [Fact]
+        public void SyncUploadsStrokesAndAudioAndAFreshDatabaseOfTheAccountGetsThemBack()
+        {
+            SignIn("btnGoogleLogin");
+            long t = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+            Stroke stroke = NewStroke(2, t, 10.5f, 20.25f, 30f, 40.125f);
+            app.UI(() => app.Main.InsertStroke("02:50:4d:00:00:01", stroke));
+            string dir = Path.GetDirectoryName(DbFile());
+            string audio = Path.Combine(dir, t + "_0.m4a");
+            byte[] sound = Guid.NewGuid().ToByteArray();
+            File.WriteAllBytes(audio, sound);
+            Sync();
+
+            SignIn("btnGoogleLogin", () => Directory.Delete(dir, true));
+            Assert.Null(Scalar("SELECT id FROM strokes WHERE downtime = '" + t + "'"));
+            Sync();
+
+            Assert.Equal(stroke.GetDotBlob(), (byte[])Scalar("SELECT dot FROM strokes WHERE downtime = '" + t + "'"));
+            Assert.Equal(stroke.uptime.ToString(), Scalar("SELECT uptime FROM strokes WHERE downtime = '" + t + "'"));
+            Assert.Equal("3.27.603.2", Scalar("SELECT bookcode FROM strokes WHERE downtime = '" + t + "'"));
+            Assert.Equal(sound, File.ReadAllBytes(audio));
+        }
+
+        [Fact]
+        public void AStrokeOnTheEmailSymbolFetchesTheNoteInfoAndRendersThePage()
+        {
+            AppFixture.WaitFor(() => app.Main.isSetAllNote);
+            Assert.EndsWith("/3_27_603/zipimage.zip", (string)Scalar("SELECT zipimage FROM nproj WHERE id = '3.27.603'", "NotesDbConn"));
+            app.UI(() => app.Main.GuestLogin());
+            long t = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+            app.UI(() => app.Main.InsertStroke("02:50:4d:00:00:01", NewStroke(1, t, 20f, 30f, 30f, 40f)));
+
+            Assert.True(app.UI(() => app.Main.WriteNoteInfo("3.27.603")));
+            Assert.Equal(2, ((NProj231)AppFixture.Get<IDictionary>(app.Main, "bookInfo")["3.27.603"]).Pages.Count);
+            Assert.False(app.UI(() => app.Main.CheckSymbol(NewStroke(1, t + 1000, 20f, 30f, 30f, 40f))));
+
+            // CheckSymbol saves Personal + "\\test_*.jpg"; GDI+ under Mono takes the backslash as part of the name.
+            string personal = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            Func<string[]> saved = () => Directory.GetFiles(Path.GetDirectoryName(personal)).Where(f => f.StartsWith(personal + "\\test_")).ToArray();
+            string[] before = saved();
+            Assert.True(app.UI(() => app.Main.CheckSymbol(NewStroke(1, t + 2000, 50f, 80f, 52f, 82f))));
+            string jpg = saved().Except(before).Single();
+            try
+            {
+                using (var page = new Bitmap(jpg))
+                {
+                    Assert.Equal(new Size(420, 595), page.Size);
+                    // The page image is drawn under the strokes (its frame is grey at 10, 10) ...
+                    Assert.True(page.GetPixel(10, 10).GetBrightness() < 0.5f);
+                    // ... and the stored stroke runs from (20, 30) to (30, 40), drawn at 6.72 pixels a unit.
+                    Assert.True(page.GetPixel(168, 235).GetBrightness() < 0.5f);
+                }
+            }
+            finally
+            {
+                Process.Start(new ProcessStartInfo("rm", "-f \"" + jpg + "\"") { UseShellExecute = false }).WaitForExit();
+            }
+        }
+
+        [Fact]
+        public void ANewerVersionShowsTheNoticeAndAsksToUpdateAndCancelCarriesOn()
+        {
+            // The servers stand-in reads its settings on every request; .ci/run starts it on a copy named by PM_SERVERS_SETTINGS.
+            string file = Environment.GetEnvironmentVariable("PM_SERVERS_SETTINGS");
+            Assert.False(string.IsNullOrEmpty(file), "PM_SERVERS_SETTINGS must name the settings copy the servers stand-in runs on (see .ci/run)");
+            string saved = File.ReadAllText(file);
+            JObject settings = JObject.Parse(saved);
+            settings["update"]["version"] = "99.0.0.0";
+            settings["update"]["notice"] = "Stand-in notice";
+            try
+            {
+                File.WriteAllText(file, settings.ToString());
+                IAsyncResult update = app.Main.BeginInvoke((Func<bool>)(() => (bool)AppFixture.Call(app.Main, "UpdateCheck")));
+                Assert.Equal("Stand-in notice", CloseMessageBox(DialogResult.OK));
+                Assert.Equal(typeof(MainFrm).Assembly.GetType("Agent.Str").GetProperty("DLG_IsUpdate", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null), CloseMessageBox(DialogResult.Cancel));
+                Assert.False((bool)app.Main.EndInvoke(update));
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+            }
+        }
+
+        /// <summary>
+        /// Clicks the login panel's button, then opens the sign-in page as the user does: Mono's Process.Start(url)
+        /// opens no browser, so the browser stand-in gets the URL the program asked for. Whatever is to happen
+        /// after the sign-out (e.g. removing the account's folder) runs before the click.
+        /// </summary>
+        private void SignIn(string button, Action afterLogout = null)
+        {
+            app.UI(() => app.Main.Logout(false));
+            afterLogout?.Invoke();
+            app.Click(AppFixture.Get<Control>(LoginPanel.GetInstance(), button));
+            object provider = typeof(MainFrm).Assembly.GetType("Agent.InkServer.SessionProvider").GetMethod("GetInstance").Invoke(null, null);
+            string url = "https://" + InkConfig.serverURL + "/login_social/" + AppFixture.Get<string>(provider, "clientID")
+                + "?redirect_uri=" + AppFixture.Get<string>(provider, "redirectURI");
+            string browser = Path.Combine(AppFixture.Top, "stubs", "browser", "xdg-open");
+            using (Process p = Process.Start(new ProcessStartInfo("bash", "\"" + browser + "\" '" + url + "'") { UseShellExecute = false }))
+                Assert.True(p.WaitForExit(60000));
+            AppFixture.WaitFor(() => app.Main.isLogin);
+        }
+
+        private void Sync()
+        {
+            app.Main.DataSync(true);
+            Assert.True(Settings.Instance.SyncState == 0, "sync error " + Settings.Instance.SyncErrorCode);
+        }
+
+        private static Stroke NewStroke(int page, long t, float x1, float y1, float x2, float y2)
+        {
+            var s = new Stroke { section = 3, owner = 27, book = 603, page = page, downtime = t, uptime = t + 40 };
+            s.dots.Add(new CDot(x1, y1) { Force = 300, Timestamp = t });
+            s.dots.Add(new CDot((x1 + x2) / 2, (y1 + y2) / 2) { Force = 512, Timestamp = t + 15 });
+            s.dots.Add(new CDot(x2, y2) { Force = 1000, Timestamp = t + 40 });
+            return s;
+        }
+
+        private string DbFile() => app.UI(() => app.Main.PrimaryDbConn.FileName).Replace('\\', '/');
+
+        private object Scalar(string sql, string conn = "PrimaryDbConn")
+        {
+            return app.UI(() =>
+            {
+                using (var cmd = new SQLiteCommand(sql, (SQLiteConnection)typeof(MainFrm).GetProperty(conn, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(app.Main)))
+                    return cmd.ExecuteScalar();
+            });
+        }
+
+        /// <summary>Presses the button of the shown message box that gives the result; returns the box's text.</summary>
+        private string CloseMessageBox(DialogResult result)
+        {
+            Form box = null;
+            AppFixture.WaitFor(() => (box = app.UI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"))) != null);
+            return app.UI(() =>
+            {
+                AppFixture.Get<Button[]>(box, "buttons").First(b => b != null && b.Text == result.ToString()).PerformClick();
+                return AppFixture.Get<string>(box, "msgbox_text");
+            });
+        }
+    }
+}
