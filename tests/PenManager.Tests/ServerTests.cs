@@ -84,6 +84,25 @@ namespace PenManager.Tests
         }
 
         [Fact]
+        public void SyncWithTheServerStoppedShowsTheServerError()
+        {
+            SignIn("btnGoogleLogin");
+            string start = Path.Combine(AppFixture.Top, "stubs", "servers", "start.sh");
+            Process.Start(new ProcessStartInfo("bash", "\"" + start + "\" stop") { UseShellExecute = false }).WaitForExit();
+            try
+            {
+                app.Main.DataSync(true);
+                Assert.Equal(100, Settings.Instance.SyncState);
+                string expected = (string)typeof(MainFrm).Assembly.GetType("Agent.Str").GetProperty("SYNC_ErrorServerComm", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+                AppFixture.WaitFor(() => app.UI(() => AppFixture.Get<Label>(RightSettingPanel.GetInstance(), "labelSyncError").Text) == expected);
+            }
+            finally
+            {
+                Process.Start(new ProcessStartInfo("bash", "\"" + start + "\"") { UseShellExecute = false }).WaitForExit();
+            }
+        }
+
+        [Fact]
         public void AStrokeOnTheEmailSymbolFetchesTheNoteInfoAndRendersThePage()
         {
             AppFixture.WaitFor(() => app.Main.isSetAllNote);
