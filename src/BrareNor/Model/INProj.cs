@@ -1,15 +1,10 @@
-using System.Collections.Generic;
-
 namespace BrareNor.Model
 {
     /// <summary>
-    /// A note's description (nproj): the book, its pages and the symbols printed on them.
+    /// A note's description (nproj). Callers read it as Agent.Models.NProj231, so it declares no
+    /// members.
     /// </summary>
     public interface INProj
     {
-        string Version { get; }
-        IBook Book { get; }
-        List<IPage> Pages { get; }
-        List<ISymbol> Symbols { get; }
     }
 }
