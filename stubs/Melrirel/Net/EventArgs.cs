@@ -90,7 +90,6 @@ namespace Melrirel.Net
     {
         public class WriteValueResult
         {
-            public string Key { get; internal set; }
             public int Status { get; internal set; }
         }
 

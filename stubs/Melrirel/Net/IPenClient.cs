@@ -1,7 +1,5 @@
 // Stand-in for the pen maker's SDK (outside code): the client/controller interfaces and the
 // protocol enum, with only the members this project calls.
-using System.Threading.Tasks;
-
 namespace Melrirel.Net
 {
     /// <summary>A link to one pen (Bluetooth here, a serial dongle in src's HIDPenClient).</summary>
@@ -9,11 +7,6 @@ namespace Melrirel.Net
     {
         IPenController PenController { get; set; }
         bool Alive { get; }
-        string Name { get; set; }
-        void Write(byte[] data);
-        void Read();
-        bool bind();
-        Task Unbind();
     }
 
     /// <summary>The pen-side logic a client hands its traffic to.</summary>

@@ -236,7 +236,7 @@ namespace Melrirel.Net
                         {
                             profile.Values[keys[i]] = Encoding.UTF8.GetString(data[i]);
                         }
-                        args.Data.Add(new PenProfileWriteValueEventArgs.WriteValueResult { Key = keys[i], Status = args.Status });
+                        args.Data.Add(new PenProfileWriteValueEventArgs.WriteValueResult { Status = args.Status });
                     }
                     if (args.Status == 0)
                     {

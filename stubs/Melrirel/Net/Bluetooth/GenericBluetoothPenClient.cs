@@ -22,7 +22,6 @@ namespace Melrirel.Net.Bluetooth
 
         public IPenController PenController { get; set; }
         public bool Alive { get; private set; }
-        public string Name { get; set; }
 
         private readonly PenController controller;
         private readonly object watchLock = new object();
@@ -116,7 +115,8 @@ namespace Melrirel.Net.Bluetooth
                     pen = found;
                     Alive = true;
                 }
-                bind();
+                PenController.PenClient = this;
+                PenController.Protocol = Protocols.V2;
                 controller.Attach(found);
                 return true;
             });
@@ -135,28 +135,6 @@ namespace Melrirel.Net.Bluetooth
                 }
                 controller.Detach();
             });
-        }
-
-        public bool bind()
-        {
-            PenController.PenClient = this;
-            PenController.Protocol = Protocols.V2;
-            return true;
-        }
-
-        public Task Unbind()
-        {
-            PenController.PenClient = null;
-            return Task.CompletedTask;
-        }
-
-        /// <summary>The stand-in speaks no wire protocol; PenController talks to the pen directly.</summary>
-        public void Write(byte[] data)
-        {
-        }
-
-        public void Read()
-        {
         }
     }
 }
