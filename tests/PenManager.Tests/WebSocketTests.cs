@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
+using Agent.Models;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -46,17 +47,11 @@ namespace PenManager.Tests
 
         private static JObject ClipboardCommand()
         {
-            // Two dots in the 17-byte form: delta time, force, x, y, tilt x, tilt y, twist.
-            var dots = new MemoryStream();
-            foreach (var p in new[] { new PointF(10, 10), new PointF(30, 25) })
-            {
-                dots.Write(BitConverter.GetBytes((short)5), 0, 2);
-                dots.Write(BitConverter.GetBytes(0.5f), 0, 4);
-                dots.Write(BitConverter.GetBytes(p.X), 0, 4);
-                dots.Write(BitConverter.GetBytes(p.Y), 0, 4);
-                dots.Write(new byte[] { 0, 0, 0 }, 0, 3);
-            }
-            var stroke = new JObject { { "startTime", 1000L }, { "dotCount", 2 }, { "dots", Convert.ToBase64String(dots.ToArray()) },
+            // Two dots in the program's own 17-byte form.
+            var dots = new Stroke();
+            dots.dots.Add(new CDot(10, 10) { Force = 512, Timestamp = 1000 });
+            dots.dots.Add(new CDot(30, 25) { Force = 512, Timestamp = 1005 });
+            var stroke = new JObject { { "startTime", 1000L }, { "dotCount", 2 }, { "dots", Convert.ToBase64String(dots.GetDotBlob()) },
                 { "color", -16777216L }, { "penTipType", 0 }, { "strokeType", 0 }, { "thickness", 1.0f } };
             return new JObject
             {
