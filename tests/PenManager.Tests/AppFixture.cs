@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -71,6 +72,24 @@ namespace PenManager.Tests
             while (t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance) == null)
                 t = t.BaseType;
             return (T)t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+        }
+
+        /// <summary>Presses the button of the shown message box that gives the result; returns the box's text.</summary>
+        public string CloseMessageBox(DialogResult result)
+        {
+            Form box = null;
+            WaitFor(() => (box = UI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"))) != null);
+            return UI(() =>
+            {
+                Get<Button[]>(box, "buttons").First(b => b != null && b.Text == result.ToString()).PerformClick();
+                return Get<string>(box, "msgbox_text");
+            });
+        }
+
+        /// <summary>The program's text of that name (Str is internal).</summary>
+        public static string Str(string name)
+        {
+            return (string)typeof(MainFrm).Assembly.GetType("Agent.Str").GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         public static void WaitFor(Func<bool> done, int seconds = 30)

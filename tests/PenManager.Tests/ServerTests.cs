@@ -93,7 +93,7 @@ namespace PenManager.Tests
             {
                 app.Main.DataSync(true);
                 Assert.Equal(100, Settings.Instance.SyncState);
-                string expected = (string)typeof(MainFrm).Assembly.GetType("Agent.Str").GetProperty("SYNC_ErrorServerComm", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+                string expected = AppFixture.Str("SYNC_ErrorServerComm");
                 AppFixture.WaitFor(() => app.UI(() => AppFixture.Get<Label>(RightSettingPanel.GetInstance(), "labelSyncError").Text) == expected);
             }
             finally
@@ -152,8 +152,8 @@ namespace PenManager.Tests
             {
                 File.WriteAllText(file, settings.ToString());
                 IAsyncResult update = app.Main.BeginInvoke((Func<bool>)(() => (bool)AppFixture.Call(app.Main, "UpdateCheck")));
-                Assert.Equal("Stand-in notice", CloseMessageBox(DialogResult.OK));
-                Assert.Equal(typeof(MainFrm).Assembly.GetType("Agent.Str").GetProperty("DLG_IsUpdate", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null), CloseMessageBox(DialogResult.Cancel));
+                Assert.Equal("Stand-in notice", app.CloseMessageBox(DialogResult.OK));
+                Assert.Equal(AppFixture.Str("DLG_IsUpdate"), app.CloseMessageBox(DialogResult.Cancel));
                 Assert.False((bool)app.Main.EndInvoke(update));
             }
             finally
@@ -204,18 +204,6 @@ namespace PenManager.Tests
             {
                 using (var cmd = new SQLiteCommand(sql, (SQLiteConnection)typeof(MainFrm).GetProperty(conn, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(app.Main)))
                     return cmd.ExecuteScalar();
-            });
-        }
-
-        /// <summary>Presses the button of the shown message box that gives the result; returns the box's text.</summary>
-        private string CloseMessageBox(DialogResult result)
-        {
-            Form box = null;
-            AppFixture.WaitFor(() => (box = app.UI(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"))) != null);
-            return app.UI(() =>
-            {
-                AppFixture.Get<Button[]>(box, "buttons").First(b => b != null && b.Text == result.ToString()).PerformClick();
-                return AppFixture.Get<string>(box, "msgbox_text");
             });
         }
     }
