@@ -254,6 +254,7 @@ namespace Agent
                         ClipboardController.TernaryRasterOperations.SRCCOPY);
                         SetClipboardData(CF_BITMAP, picDC);
                         gpic.ReleaseHdc(pichDCScr);
+                        gfx.ReleaseHdc(windowHDC);
                     }
                     CloseClipboard();
                 }

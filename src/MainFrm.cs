@@ -2586,8 +2586,6 @@ namespace Agent
                             Settings.Instance.SyncState = 100;
                             Settings.Instance.SyncErrorCode = 1;
 
-                            cmd.ExecuteNonQuery();
-
                             BeginInvoke((MethodInvoker)(() =>
                             {
                                 RightSettingPanel.GetInstance().RefreshPanels();
@@ -2601,8 +2599,6 @@ namespace Agent
                             Settings.Instance.SyncState = 100;
                             Settings.Instance.SyncErrorCode = 2;
 
-                            cmd.ExecuteNonQuery();
-
                             BeginInvoke((MethodInvoker)(() =>
                             {
                                 RightSettingPanel.GetInstance().RefreshPanels();
@@ -2615,8 +2611,6 @@ namespace Agent
                         {
                             Settings.Instance.SyncState = 100;
                             Settings.Instance.SyncErrorCode = 4;
-
-                            cmd.ExecuteNonQuery();
 
                             BeginInvoke((MethodInvoker)(() =>
                             {
@@ -2636,8 +2630,6 @@ namespace Agent
                         {
                             Settings.Instance.SyncState = 100;
                             Settings.Instance.SyncErrorCode = 8;
-
-                            cmd.ExecuteNonQuery();
 
                             BeginInvoke((MethodInvoker)(() =>
                             {
@@ -2672,7 +2664,6 @@ namespace Agent
                             {
                                 Settings.Instance.SyncState = 100;
                                 Settings.Instance.SyncErrorCode = 16;
-                                cmd.ExecuteNonQuery();
                                 Console.WriteLine("*** Update data pointer failed!");
 
                                 BeginInvoke((MethodInvoker)(() =>
@@ -2694,7 +2685,6 @@ namespace Agent
                                 Settings.Instance.SyncState = 100;
                                 Settings.Instance.SyncErrorCode = 32;
                                 Console.WriteLine("*** Download stroke data failed!");
-                                cmd.ExecuteNonQuery();
 
                                 BeginInvoke((MethodInvoker)(() =>
                                 {
@@ -2739,7 +2729,6 @@ namespace Agent
                                                 Settings.Instance.SyncState = 100;
                                                 Settings.Instance.SyncErrorCode = 64;
                                                 Console.WriteLine("*** Download failed!!! : " + fileName);
-                                                cmd.ExecuteNonQuery();
 
                                                 BeginInvoke((MethodInvoker)(() =>
                                                 {
@@ -2950,7 +2939,6 @@ namespace Agent
                                             Settings.Instance.SyncState = 100;
                                             Settings.Instance.SyncErrorCode = 256;
                                             Console.WriteLine("*** Upload audio file failed!");
-                                            cmd.ExecuteNonQuery();
 
                                             BeginInvoke((MethodInvoker)(() =>
                                             {
@@ -3011,7 +2999,6 @@ namespace Agent
                                             Settings.Instance.SyncState = 100;
                                             Settings.Instance.SyncErrorCode = 512;
                                             Console.WriteLine("*** Upload audio meta data failed!");
-                                            cmd.ExecuteNonQuery();
 
                                             BeginInvoke((MethodInvoker)(() =>
                                             {
@@ -3043,7 +3030,6 @@ namespace Agent
                                         Settings.Instance.SyncState = 100;
                                         Settings.Instance.SyncErrorCode = 128;
                                         Console.WriteLine("*** Upload stroke data failed!");
-                                        cmd.ExecuteNonQuery();
 
                                         BeginInvoke((MethodInvoker)(() =>
                                         {

@@ -84,7 +84,7 @@ namespace PenManager.Tests
         }
 
         [Fact]
-        public void SyncWithTheServerStoppedShowsTheServerError()
+        public void SyncWithTheServerStoppedShowsTheSessionError()
         {
             SignIn("btnGoogleLogin");
             string start = Path.Combine(AppFixture.Top, "stubs", "servers", "start.sh");
@@ -93,7 +93,7 @@ namespace PenManager.Tests
             {
                 app.Main.DataSync(true);
                 Assert.Equal(100, Settings.Instance.SyncState);
-                string expected = AppFixture.Str("SYNC_ErrorServerComm");
+                string expected = AppFixture.Str("SYNC_ErrorSession");
                 AppFixture.WaitFor(() => app.UI(() => AppFixture.Get<Label>(RightSettingPanel.GetInstance(), "labelSyncError").Text) == expected);
             }
             finally

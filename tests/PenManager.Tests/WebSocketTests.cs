@@ -70,11 +70,13 @@ namespace PenManager.Tests
 
             JObject reply = Send(ClipboardCommand());
             Assert.Equal("clipboard", (string)reply["cmd"]);
-            // Under Mono, libgdiplus refuses Bitmap.GetHbitmap while MakeClipboard holds the image's
-            // HDC (ObjectBusy), so MakeClipboard answers that it cannot make the clipboard.
-            Assert.Contains((string)reply["message"], new[] { "success", "cannot make clipboard" });
+            Assert.True((bool)reply["result"]);
+            Assert.Equal("success", (string)reply["message"]);
 
-            JObject missing = Send(new JObject { { "cmd", "clipboard" }, { "backgroundRect", new JArray(0, 0, 1, 1) } });
+            JObject withoutImages = ClipboardCommand();
+            withoutImages.Remove("transparentBgWithStrokes");
+            withoutImages.Remove("backgroundImageWithStrokes");
+            JObject missing = Send(withoutImages);
             Assert.False((bool)missing["result"]);
             Assert.Equal("some properties are missing", (string)missing["message"]);
 
