@@ -106,7 +106,10 @@ namespace Agent
 
         public static void ShowURL(string url)
         {
-            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            else
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
         }
 
         public static void SetBtnOption(ref Button btn, BUTTON_SIZE size, BUTTON_THEME theme)

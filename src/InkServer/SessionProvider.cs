@@ -91,7 +91,7 @@ namespace Agent.InkServer
             try
             {
                 string urlString = "https://" + InkConfig.serverURL + "/login_social/" + clientID + "?redirect_uri=" + redirectURI;
-                Process.Start(urlString);
+                Util.ShowURL(urlString);
             }
             catch (System.ComponentModel.Win32Exception ex)
             {

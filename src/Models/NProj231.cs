@@ -88,10 +88,10 @@ namespace Agent.Models
                     // hit.
                     if (isSymboled)
                     {
-                        // A param that passes Util.IsHTTPsUri is handed to the shell by
-                        // Process.Start. Anything else is treated as an action name.
+                        // A param that passes Util.IsHTTPsUri is opened by Util.ShowURL.
+                        // Anything else is treated as an action name.
                         if (Util.IsHTTPsUri(param))
-                            System.Diagnostics.Process.Start(param);
+                            Util.ShowURL(param);
                         else
                         {
                             // Names are compared in lower case. An unknown name falls to default

@@ -546,7 +546,7 @@ namespace Agent.Panels
             // Uses the combo's current selection rather than Settings.Language, so the help link
             // follows what the user sees selected.
             MainFrm.GetInstance().SetLanguage((Settings.SETTING_LANGUAGE)this.comboLanguage.SelectedIndex, Thread.CurrentThread);
-            System.Diagnostics.Process.Start(Str.URL_SyncHelp);
+            Util.ShowURL(Str.URL_SyncHelp);
         }
 
         public void imgSyncHelp_Hover(object sender, EventArgs e)
@@ -753,7 +753,7 @@ namespace Agent.Panels
             // Nothing happens if the folder has not been created yet.
             if (Directory.Exists(folderpath))
             {
-                System.Diagnostics.Process.Start(folderpath);
+                Util.ShowURL(folderpath);
             }
         }
         #endregion

@@ -25,6 +25,7 @@ namespace PenManager.Tests
             Directory.CreateDirectory(Dir);
             File.Copy(Path.Combine(Top, "stubs", "pens.json"), Path.Combine(Dir, "pens.json"));
             Environment.SetEnvironmentVariable("PEN_STUB_FILE", Path.Combine(Dir, "pens.json"));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Top, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
             File.Delete(SettingsFile);
             Settings.Instance.SaveLocation = Path.Combine(Dir, "save");
 

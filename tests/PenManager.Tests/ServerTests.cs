@@ -8,7 +8,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Agent;
-using Agent.InkServer;
 using Agent.Models;
 using Agent.Panels;
 using Newtonsoft.Json.Linq;
@@ -163,22 +162,16 @@ namespace PenManager.Tests
         }
 
         /// <summary>
-        /// Clicks the login panel's button, then opens the sign-in page as the user does: Mono's Process.Start(url)
-        /// opens no browser, so the browser stand-in gets the URL the program asked for. Whatever is to happen
-        /// after the sign-out (e.g. removing the account's folder) runs before the click.
+        /// Clicks the login panel's button; the program opens the sign-in page in the browser stand-in, whose
+        /// redirect completes the sign-in. Whatever is to happen after the sign-out (e.g. removing the account's
+        /// folder) runs before the click.
         /// </summary>
         private void SignIn(string button, Action afterLogout = null)
         {
             app.UI(() => app.Main.Logout(false));
             afterLogout?.Invoke();
             app.Click(AppFixture.Get<Control>(LoginPanel.GetInstance(), button));
-            object provider = typeof(MainFrm).Assembly.GetType("Agent.InkServer.SessionProvider").GetMethod("GetInstance").Invoke(null, null);
-            string url = "https://" + InkConfig.serverURL + "/login_social/" + AppFixture.Get<string>(provider, "clientID")
-                + "?redirect_uri=" + AppFixture.Get<string>(provider, "redirectURI");
-            string browser = Path.Combine(AppFixture.Top, "stubs", "browser", "xdg-open");
-            using (Process p = Process.Start(new ProcessStartInfo("bash", "\"" + browser + "\" '" + url + "'") { UseShellExecute = false }))
-                Assert.True(p.WaitForExit(60000));
-            AppFixture.WaitFor(() => app.Main.isLogin);
+            AppFixture.WaitFor(() => app.Main.isLogin, 60);
         }
 
         private void Sync()

@@ -32,6 +32,17 @@ namespace PenManager.Tests
         }
 
         [Fact]
+        public void FaqTileOpensTheFaqPageInTheBrowserAndTheProgramKeepsRunning()
+        {
+            string log = "/tmp/penmanager-servers/xdg-open.log";
+            long start = File.Exists(log) ? new FileInfo(log).Length : 0;
+            app.UI(() => app.Main.GuestLogin());
+            app.Click(AppFixture.Get<Control>(LeftCSPanel.GetInstance(), "tileCS"));
+            AppFixture.WaitFor(() => File.Exists(log) && File.ReadAllText(log).Substring((int)start).Contains("xdg-open " + AppFixture.Str("FAQ_Page")));
+            Assert.True(app.UI(() => app.Main.isLogin));
+        }
+
+        [Fact]
         public void SettingsPanelChangesSurviveARestartWhoseCloseEndsTheProgram()
         {
             var panel = RightSettingPanel.GetInstance();
