@@ -175,6 +175,19 @@ namespace Agent.Panels
             imgFirmware.Location = new Point(10, 10);
             this.panelFirmware.Controls.Add(imgFirmware);
 
+            // RefreshPanels shows one of the two update icons.
+            imgFirmDown.Image = Properties.Resources.btn_firmware_down;
+            imgFirmDown.BackColor = MainFrm.GetInstance().bg2;
+            imgFirmDown.Size = new Size(60, 60);
+            imgFirmDown.Location = new Point(740, 10);
+            this.panelFirmware.Controls.Add(imgFirmDown);
+
+            imgFirmComplete.Image = Properties.Resources.btn_firmware_complete;
+            imgFirmComplete.BackColor = MainFrm.GetInstance().bg2;
+            imgFirmComplete.Size = new Size(60, 60);
+            imgFirmComplete.Location = new Point(740, 10);
+            this.panelFirmware.Controls.Add(imgFirmComplete);
+
             this.panelPenSetting.Size = new Size(840, 175);
 
             // The box shows a mask when a password is set and stays empty otherwise. RefreshPanels

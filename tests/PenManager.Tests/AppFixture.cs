@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Agent;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace PenManager.Tests
@@ -91,6 +92,28 @@ namespace PenManager.Tests
         public static string Str(string name)
         {
             return (string)typeof(MainFrm).Assembly.GetType("Agent.Str").GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
+        /// <summary>
+        /// Runs with the servers stand-in's settings changed, then puts them back. The stand-in reads them on every
+        /// request; .ci/run starts it on a copy named by PM_SERVERS_SETTINGS.
+        /// </summary>
+        public static void WithServerSettings(Action<JObject> change, Action run)
+        {
+            string file = Environment.GetEnvironmentVariable("PM_SERVERS_SETTINGS");
+            Assert.False(string.IsNullOrEmpty(file), "PM_SERVERS_SETTINGS must name the settings copy the servers stand-in runs on (see .ci/run)");
+            string saved = File.ReadAllText(file);
+            JObject settings = JObject.Parse(saved);
+            change(settings);
+            try
+            {
+                File.WriteAllText(file, settings.ToString());
+                run();
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+            }
         }
 
         public static void WaitFor(Func<bool> done, int seconds = 30)

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Agent;
 using Agent.Models;
 using Agent.Panels;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace PenManager.Tests
@@ -140,25 +139,17 @@ namespace PenManager.Tests
         [Fact]
         public void ANewerVersionShowsTheNoticeAndAsksToUpdateAndCancelCarriesOn()
         {
-            // The servers stand-in reads its settings on every request; .ci/run starts it on a copy named by PM_SERVERS_SETTINGS.
-            string file = Environment.GetEnvironmentVariable("PM_SERVERS_SETTINGS");
-            Assert.False(string.IsNullOrEmpty(file), "PM_SERVERS_SETTINGS must name the settings copy the servers stand-in runs on (see .ci/run)");
-            string saved = File.ReadAllText(file);
-            JObject settings = JObject.Parse(saved);
-            settings["update"]["version"] = "99.0.0.0";
-            settings["update"]["notice"] = "Stand-in notice";
-            try
+            AppFixture.WithServerSettings(settings =>
             {
-                File.WriteAllText(file, settings.ToString());
+                settings["update"]["PenManager"]["version"] = "99.0.0.0";
+                settings["update"]["PenManager"]["notice"] = "Stand-in notice";
+            }, () =>
+            {
                 IAsyncResult update = app.Main.BeginInvoke((Func<bool>)(() => (bool)AppFixture.Call(app.Main, "UpdateCheck")));
                 Assert.Equal("Stand-in notice", app.CloseMessageBox(DialogResult.OK));
                 Assert.Equal(AppFixture.Str("DLG_IsUpdate"), app.CloseMessageBox(DialogResult.Cancel));
                 Assert.False((bool)app.Main.EndInvoke(update));
-            }
-            finally
-            {
-                File.WriteAllText(file, saved);
-            }
+            });
         }
 
         /// <summary>
