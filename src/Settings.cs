@@ -126,12 +126,6 @@ namespace Agent
         public void Deserialize(string json)
         {
             JsonConvert.PopulateObject(json, this, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
-
-            // A sync that was running when the file was written did not survive the restart.
-            if (SyncState == -1)
-            {
-                SyncState = 0;
-            }
         }
 
         public void SetGuestAccount()

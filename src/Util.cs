@@ -84,23 +84,16 @@ namespace Agent
         /// </summary>
         public static void RegisterStartUpApplication(bool isStartUp)
         {
-            try
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(startUpKey))
             {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(startUpKey))
+                if (isStartUp)
                 {
-                    if (isStartUp)
-                    {
-                        key.SetValue(startUpName, "\"" + Application.ExecutablePath + "\"");
-                    }
-                    else if (key.GetValue(startUpName) != null)
-                    {
-                        key.DeleteValue(startUpName, false);
-                    }
+                    key.SetValue(startUpName, "\"" + Application.ExecutablePath + "\"");
                 }
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("RegisterStartUpApplication: " + ex.Message);
+                else if (key.GetValue(startUpName) != null)
+                {
+                    key.DeleteValue(startUpName, false);
+                }
             }
         }
 

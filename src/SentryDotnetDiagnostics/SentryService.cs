@@ -5,8 +5,8 @@ using System.Collections.Generic;
 namespace SentryDotnetDiagnostics
 {
     /// <summary>
-    /// The program's one door to Sentry. Before Init, or when Init was told not to enable it or
-    /// failed, every call does nothing; events that cannot be sent are dropped by the SDK.
+    /// The program's one door to Sentry. Before Init, or when Init was told not to enable it, every
+    /// call does nothing; events that cannot be sent are dropped by the SDK.
     /// </summary>
     public class SentryService
     {
@@ -24,19 +24,11 @@ namespace SentryDotnetDiagnostics
                 return;
             }
 
-            try
-            {
-                SentrySdk.Init(configure);
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("Sentry disabled: " + ex.Message);
-            }
+            SentrySdk.Init(configure);
         }
 
         public void Capture(Exception exception, Dictionary<string, string> extras = null)
         {
-            Console.WriteLine("Sentry capture: " + exception);
             SentrySdk.CaptureException(exception, scope =>
             {
                 if (extras != null)

@@ -6,17 +6,14 @@ namespace PenMouse
 {
     public static class NativeMethods
     {
-        public const int SM_CXSCREEN = 0;
-        public const int SM_CYSCREEN = 1;
-
-        /// <summary>The primary screen's width (SM_CXSCREEN) or height (SM_CYSCREEN); 0 for other metrics.</summary>
+        /// <summary>The primary screen's width (0, SM_CXSCREEN) or height (1, SM_CYSCREEN); 0 for other metrics.</summary>
         public static int GetSystemMetrics(int nIndex)
         {
             switch (nIndex)
             {
-                case SM_CXSCREEN:
+                case 0:
                     return Screen.PrimaryScreen.Bounds.Width;
-                case SM_CYSCREEN:
+                case 1:
                     return Screen.PrimaryScreen.Bounds.Height;
                 default:
                     return 0;

@@ -7,7 +7,7 @@
  * - the clipboard lives in this process's memory: Open/Empty/Set/Close keep (format, handle)
  *   pairs, taking ownership of the handles as Windows does; RegisterClipboardFormat gives each
  *   name its own id from 0xC000;
- * - DCs, bitmaps and metafile copies are small objects of this library; BitBlt copies pixels
+ * - DCs and bitmaps are small objects of this library; BitBlt copies pixels
  *   (as SRCCOPY) between two of its DCs and does nothing for DCs it did not make (e.g. GDI+'s).
  */
 #include <stdint.h>
@@ -17,14 +17,13 @@
 
 typedef int BOOL;
 
-enum { OBJ_DC = 1, OBJ_BITMAP, OBJ_EMF };
+enum { OBJ_DC = 1, OBJ_BITMAP };
 
 struct gdiobj {
     int kind;
     int width, height;
     uint32_t *bits;          /* bitmap pixels */
     struct gdiobj *selected; /* bitmap selected into a DC */
-    void *source;            /* metafile this copy was made from */
     struct gdiobj *next;
 };
 
@@ -109,8 +108,6 @@ static void release_clip_data(unsigned format, void *data)
 {
     if (format == 2 /* CF_BITMAP */)
         delete_obj(data, OBJ_BITMAP);
-    else if (format == 14 /* CF_ENHMETAFILE */)
-        delete_obj(data, OBJ_EMF);
     else
         free(data); /* global memory (Marshal.AllocHGlobal is malloc under Mono) */
 }
@@ -196,11 +193,6 @@ void *CreateCompatibleDC(void *hdc)
     return new_obj(OBJ_DC);
 }
 
-BOOL DeleteDC(void *hdc)
-{
-    return delete_obj(hdc, OBJ_DC);
-}
-
 void *CreateCompatibleBitmap(void *hdc, int nWidth, int nHeight)
 {
     struct gdiobj *o;
@@ -229,11 +221,6 @@ void *SelectObject(void *hdc, void *hgdiobj)
     return old;
 }
 
-BOOL DeleteObject(void *hObject)
-{
-    return delete_obj(hObject, OBJ_BITMAP);
-}
-
 BOOL BitBlt(void *hdc, int x, int y, int cx, int cy, void *hdcSrc, int x1, int y1, uint32_t rop)
 {
     struct gdiobj *dc = find_obj(hdc, OBJ_DC), *src = find_obj(hdcSrc, OBJ_DC);
@@ -248,20 +235,4 @@ BOOL BitBlt(void *hdc, int x, int y, int cx, int cy, void *hdcSrc, int x1, int y
                 x1 + i >= 0 && x1 + i < s->width && y1 + j >= 0 && y1 + j < s->height)
                 d->bits[(y + j) * d->width + x + i] = s->bits[(y1 + j) * s->width + x1 + i];
     return 1;
-}
-
-void *CopyEnhMetaFile(void *hemfSrc, const char *lpszFile)
-{
-    struct gdiobj *o;
-    if (!hemfSrc)
-        return NULL;
-    o = new_obj(OBJ_EMF);
-    if (o)
-        o->source = hemfSrc;
-    return o;
-}
-
-BOOL DeleteEnhMetaFile(void *hemf)
-{
-    return delete_obj(hemf, OBJ_EMF);
 }

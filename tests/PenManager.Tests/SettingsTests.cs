@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using Agent;
 using Agent.Panels;
@@ -108,12 +109,18 @@ namespace PenManager.Tests
         [Fact]
         public void DamagedSettingsFileGivesTheSettingsErrorMessage()
         {
-            using (Process p = Start(CopyProgram("damaged")))
+            // Mono's trace of MessageBox.Show prints the text the box is given.
+            var output = new StringBuilder();
+            using (Process p = Process.Start(new ProcessStartInfo("mono", "--trace=M:System.Windows.Forms.MessageBox:Show PenManager.exe")
+                { WorkingDirectory = CopyProgram("damaged"), UseShellExecute = false, RedirectStandardOutput = true }))
             {
+                p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                p.BeginOutputReadLine();
                 try
                 {
                     // The message box's button shows while the main window is still loading.
                     Window(p, "^OK$");
+                    AppFixture.WaitFor(() => { lock (output) return output.ToString().Contains(":" + AppFixture.Str("DLG_SettingsError") + "]"); });
                 }
                 finally
                 {
