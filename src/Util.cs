@@ -102,7 +102,7 @@ namespace Agent
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                 Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             else
-                Process.Start(new ProcessStartInfo("xdg-open", "\"" + url + "\"") { UseShellExecute = false });
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + url.Replace('\\', '/') + "\"") { UseShellExecute = false });
         }
 
         public static void SetBtnOption(ref Button btn, BUTTON_SIZE size, BUTTON_THEME theme)
