@@ -37,7 +37,7 @@ namespace Agent
                 }
             }
 
-            if (lastErrorCode == "0" || lastVersion != "")
+            if (lastErrorCode == "0" && lastVersion != "")
             {
                 long appNowVer = GetVersionAsLong(versionString);
                 long srvNewVer = GetVersionAsLong(lastVersion);
@@ -100,7 +100,7 @@ namespace Agent
             string[] versionSplit = versionString.Split('.');
             string versionPad = ""; 
             if (versionSplit.Length == 3) //Old Format
-                versionPad = string.Format("{0:00}{1:00}{2:000}", int.Parse(versionSplit[0]), int.Parse(versionSplit[1]), int.Parse(versionSplit[2]));
+                versionPad = string.Format("{0:00}{1:00}{2:000}000", int.Parse(versionSplit[0]), int.Parse(versionSplit[1]), int.Parse(versionSplit[2]));
             else if (versionSplit.Length == 4) //NEW VERSIONING FORMAT
                 versionPad = string.Format("{0:00}{1:00}{2:000}{3:000}", int.Parse(versionSplit[0]), int.Parse(versionSplit[1]), int.Parse(versionSplit[2]), int.Parse(versionSplit[3]));
             return long.Parse(versionPad);

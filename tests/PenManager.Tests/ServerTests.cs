@@ -6,10 +6,13 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Agent;
 using Agent.Models;
 using Agent.Panels;
+using BrareNor.Util;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace PenManager.Tests
@@ -137,6 +140,15 @@ namespace PenManager.Tests
         }
 
         [Fact]
+        public async Task TheNoteListAsksTheNoteServerForTheCanMskItIsGiven()
+        {
+            var checker = AppFixture.Get<NoteServerChecker>(app.Main, "noteServerChecker");
+            Assert.NotEmpty(await checker.GetNoteList(false));
+            // The stand-in's notebooks all have can_msk false.
+            Assert.Empty(await checker.GetNoteList(true));
+        }
+
+        [Fact]
         public void ANewerVersionShowsTheNoticeAndAsksToUpdateAndCancelCarriesOn()
         {
             AppFixture.WithServerSettings(settings =>
@@ -150,6 +162,13 @@ namespace PenManager.Tests
                 Assert.Equal(AppFixture.Str("DLG_IsUpdate"), app.CloseMessageBox(DialogResult.Cancel));
                 Assert.False((bool)app.Main.EndInvoke(update));
             });
+        }
+
+        [Fact]
+        public void AFailedVersionQueryAfterTheNoticeOffersNoUpdate()
+        {
+            AppFixture.WithServerSettings(settings => ((JObject)settings["update"]["PenManager"]).Remove("version"),
+                () => Assert.False(app.UI(() => (bool)AppFixture.Call(app.Main, "UpdateCheck"))));
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace BrareNor.Util
 
         public async Task<List<NoteBook>> GetNoteList(bool? isEvvovex = false, int? section = null, int? owner = null, int? note = null)
         {
-            if (!TryGetUrl(false, section, owner, note, out System.Uri uri))
+            if (!TryGetUrl(isEvvovex, section, owner, note, out System.Uri uri))
                 return null;
             List<NoteBook> noteBooks = await GetNoteList(uri);
 
@@ -116,7 +116,7 @@ namespace BrareNor.Util
 
         async Task<string> GetHttpClient(System.Uri uri)
         {
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
             HttpRequestHeaderCollection headers = httpClient.DefaultRequestHeaders;
             string header = "ie";
             if (!headers.UserAgent.TryParseAdd(header))
@@ -132,7 +132,7 @@ namespace BrareNor.Util
 
             try
             {
-                HttpResponseMessage response = await httpClient.GetAsync(uri);
+                using HttpResponseMessage response = await httpClient.GetAsync(uri);
                 response.EnsureSuccessStatusCode();
 
                 // turn the response stream into a string
