@@ -320,6 +320,7 @@ namespace Melrirel.Net.HID
                         WriteTimeout = 3000,
                         DtrEnable = true
                     };
+                    serialPort.ErrorReceived += OnSerialPortError;
                     serialPort?.Open();
                     Console.WriteLine("COM Port Connected (" + portName + ")");
 
@@ -353,6 +354,7 @@ namespace Melrirel.Net.HID
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    DisconnectDongle();
                 }
             }
             return false;
@@ -473,21 +475,21 @@ namespace Melrirel.Net.HID
         public void Send(byte[] byteArray)
         {
             // WRITE data to port!!!
-            var packet = new ByteUtil(null);
-            // No escaper here: the inner bytes are already escaped, and a second pass would double
-            // every 7d.
+            var packet = new ByteUtil(Escape);
+            // The length is escaped; the inner bytes are already escaped, so they go in with
+            // escape = false, as a second pass would double every 7d.
             packet.Put((byte)Const.PK_STX, false)
                 .Put((byte)CmdDongle.SEND_TO_PEN_REQUEST)
                 .PutShort((short)byteArray.Length);
             // ignore escaping for STX cmd ETX 
 
-            packet.Put((byte)0x7d).Put((byte)0xe0);
+            packet.Put((byte)0x7d, false).Put((byte)0xe0);
             for (int i = 1; i < byteArray.Length - 1; i++)
             {
-                packet.Put(byteArray[i]);
+                packet.Put(byteArray[i], false);
             }
 
-            packet.Put((byte)0x7d).Put((byte)0xe1);
+            packet.Put((byte)0x7d, false).Put((byte)0xe1);
             packet.Put((byte)Const.PK_ETX, false);
             serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
             Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
