@@ -104,6 +104,12 @@ namespace Agent.Dialogs
             this.Close();
         }
 
+        private void DlgCalibration_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            // However the dialog closes, the mark window that Load opened goes with it.
+            dlgMark.Close();
+        }
+
         public void SetPoint(CDot dot)
         {
             // Each call handles one tap. The body runs on the main form's UI thread, so step, dots
@@ -264,6 +270,7 @@ namespace Agent.Dialogs
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
             this.Style = MetroFramework.MetroColorStyle.White;
             this.TopMost = true;
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.DlgCalibration_FormClosed);
             this.Load += new System.EventHandler(this.DlgCalibration_Load);
             this.ResumeLayout(false);
             this.PerformLayout();

@@ -32,11 +32,11 @@ namespace Agent.Dialogs
             InitializeComponent();
             this.data = data;
 
-            // Adds one row per entry of offList. Each row gets a new, empty OfflineDataNote rather
-            // than the entry itself.
+            // Adds one row per entry of offList. Each row gets an OfflineDataNote with the entry's
+            // section, owner and note (book), which DataTransferStart asks the pen for.
             foreach (var item in data.offList)
             {
-                var newData = new OfflineDataNote();
+                var newData = new OfflineDataNote { section = item.Section, owner = item.Owner, book = item.Note };
                 Add(newData);
             }
             // After this only the rows in panelDataList are used; the list serves to compute row

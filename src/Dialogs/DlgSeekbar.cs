@@ -79,9 +79,11 @@ namespace Agent.Dialogs
             else
             {
                 this.filename = filename;
+                var previous = audioReader;
                 audioReader = new AudioFileReader(filename);
                 audioReader.CurrentTime = new TimeSpan(0, 0, 0, 0, startTime);
                 player.Init(audioReader);
+                previous?.Dispose();
             }
             Play();
         }
@@ -109,11 +111,13 @@ namespace Agent.Dialogs
                 imgPlayPause.Name = "PAUSE";
                 TimeSpan current = audioReader.CurrentTime;
                 // Set before trackBar.Value changes, so trackBar_ValueChanged treats the change as
-                // playback progress and does not seek.
+                // playback progress and does not seek. Cleared after it, as an unchanged value
+                // raises no ValueChanged to clear it.
                 fromTimer = true;
                 // Maps the position onto the bar. With Maximum 100, 30 s into a 120 s file gives
                 // 25.
                 trackBar.Value = (int)(current.TotalSeconds * trackBar.Maximum / audioReader.TotalTime.TotalSeconds);
+                fromTimer = false;
                 labelCurrent.Text = current.ToString(@"hh\:mm\:ss");
                 labelLength.Text = audioReader.TotalTime.ToString(@"hh\:mm\:ss");
                 Refresh();
@@ -133,6 +137,8 @@ namespace Agent.Dialogs
                 {
                     trackBar.Value = 0;
                     Pause();
+                    player.Dispose();
+                    audioReader.Dispose();
                     player = new DirectSoundOut();
                     audioReader = new AudioFileReader(filename);
                     current = new TimeSpan(0, 0, 0, 0, 0);
@@ -143,6 +149,7 @@ namespace Agent.Dialogs
                 {
                     trackBar.Value = (int)(current.TotalSeconds * trackBar.Maximum / audioReader.TotalTime.TotalSeconds);
                 }
+                fromTimer = false;
                 labelCurrent.Text = current.ToString(@"hh\:mm\:ss");
                 labelLength.Text = audioReader.TotalTime.ToString(@"hh\:mm\:ss");
                 Refresh();
@@ -214,6 +221,8 @@ namespace Agent.Dialogs
                 timer = null;
             }
             player.Pause();
+            player.Dispose();
+            audioReader?.Dispose();
             state = STATE.NONE;
             instance.Dispose();
             instance = null;
