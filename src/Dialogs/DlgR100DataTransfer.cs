@@ -152,8 +152,8 @@ namespace Agent.Dialogs {
         }
         
         /// <summary>
-        /// The dialog closes first, then the thread waits while SyncState is -1, polling every 500
-        /// ms. After that the data sync starts in the background.
+        /// The dialog closes first. Then a background task waits while SyncState is -1, polling
+        /// every 500 ms, and starts the data sync after that.
         /// </summary>
         private void btnOK_Click(object sender, EventArgs e)
         {
@@ -163,12 +163,15 @@ namespace Agent.Dialogs {
 
             if (Settings.Instance.IsAutoSyncEnabled == true)
             {
-                while (Settings.Instance.SyncState == -1)
+                Task.Run(() =>
                 {
-                    Thread.Sleep(500);
-                }
+                    while (Settings.Instance.SyncState == -1)
+                    {
+                        Thread.Sleep(500);
+                    }
 
-                Task.Run(() => MainFrm.GetInstance().DataSync(true));
+                    MainFrm.GetInstance().DataSync(true);
+                });
             }
         }
 
@@ -273,7 +276,14 @@ namespace Agent.Dialogs {
                 {
                     // Concatenation runs off the UI thread. It reports progress through
                     // BeginInvoke and sets the progress bar Maximum to parts × 100 while it runs.
-                    await Task.Run(() => ConcatenateWav(oneConcat.Key, oneConcat.Value));
+                    // A group that cannot be joined whole stops the import, as its parts are no
+                    // longer in the list.
+                    if (!await Task.Run(() => ConcatenateWav(oneConcat.Key, oneConcat.Value)))
+                    {
+                        MainFrm.GetInstance().ErrorProcess(204, this, Str.RECO_CannotOpenFile + " : [" + Path.GetFileName(oneConcat.Key) + "]");
+                        ErrorProcess();
+                        return;
+                    }
                     labelFileCount.Text = string.Format("{0} / {1}", cnt++, totalCount);
                 }
 
@@ -470,6 +480,9 @@ namespace Agent.Dialogs {
                 labelNotice0.Text = Str.RECO_TransAudio;
                 foreach (var tempInfo in recordFilesOrder)
                 {
+                    // A cancel confirmed meanwhile stops the conversions; the check below the loop
+                    // removes the files made so far.
+                    if (this.DialogResult == DialogResult.Cancel) break;
                     StorageFile sFile = await StorageFile.GetFileFromPathAsync(tempInfo.FullName);
                     var convertedName = Util.ChangeAudioName_NeoStudio(Path.GetFileNameWithoutExtension(tempInfo.Name));
                     // This loop keeps asking for a new name while an .m4a with that name already
@@ -503,14 +516,15 @@ namespace Agent.Dialogs {
                     }
                     else
                     {
+                        // The file just created for the current item is not in recordInfoList
+                        // yet, so it is deleted here.
+                        File.Delete(saveDirectory + convertedName + ".m4a");
                         switch (preparedFile.FailureReason)
                         {
                             case TranscodeFailureReason.CodecNotFound:
                                 isError = true;
 
                                 // Deletes the M4A files already made in this run before closing.
-                                // The file just created for the current item is not in
-                                // recordInfoList yet.
                                 CleanM4a(recordInfoList);
                                 MainFrm.GetInstance().ErrorProcess(202, this, "");
                                 ErrorProcess();
@@ -560,7 +574,7 @@ namespace Agent.Dialogs {
                     RefreshPercent();
                 }
 
-                if (isError == true) {
+                if (isError == true || this.DialogResult == DialogResult.Cancel) {
                     CleanM4a(recordInfoList);
                     return;
                 }
@@ -801,8 +815,8 @@ namespace Agent.Dialogs {
 
         /// <summary>
         /// Appends the sample data of each source into one WAV that uses the first file's format.
-        /// It returns false as soon as a later file's format differs. Read or write exceptions are
-        /// swallowed, so the method can still return true with a partial output.
+        /// It returns false as soon as a later file's format differs, or when reading or writing
+        /// fails.
         /// </summary>
         private async Task<bool> ConcatenateWav(string outputFile, List<string> sourceFiles)
         {
@@ -840,9 +854,9 @@ namespace Agent.Dialogs {
                             writer.Write(buffer, 0, read);
                             this.BeginInvoke(new MethodInvoker(delegate ()
                             {
-                                float total = 4194304;
-                                // For each 4096-byte buffer this adds 4194304 / length, which is
-                                // 4096 × 1024 / length. It is capped at 100 per file and added to
+                                float total = 409600;
+                                // For each 4096-byte buffer this adds 409600 / length, which is
+                                // 4096 × 100 / length. It is capped at 100 per file and added to
                                 // counter × 100 for the files already done.
                                 float a = (total * ++readCount) / reader.Length;
                                 a = (a > 100) ? 100 : a;
@@ -866,7 +880,7 @@ namespace Agent.Dialogs {
             }
             catch (Exception)
             {
-
+                return false;
             }
             finally
             {

@@ -107,7 +107,7 @@ namespace Agent.Dialogs
             this.labelNoDevice.Name = "labelNoDevice";
             this.labelNoDevice.Size = new System.Drawing.Size(427, 12);
             this.labelNoDevice.TabIndex = 9;
-            this.labelNoDevice.Text = "검색된 스마트펜이 없습니다.\\n기기 전원을 켜고 재검색 버튼을 클릭해주세요";
+            this.labelNoDevice.Text = "검색된 스마트펜이 없습니다.\n기기 전원을 켜고 재검색 버튼을 클릭해주세요";
             // 
             // panelScanList
             // 
