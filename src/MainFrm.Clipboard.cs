@@ -185,6 +185,7 @@ namespace Agent
                 Console.WriteLine("MakeClipboard: hWnd is IntPtr.Zero");
                 return false;
             }
+            bool isClipboardOpen = false;
             try
             {
                 bool isMakeSVG;
@@ -202,18 +203,19 @@ namespace Agent
 
                 // embed image with stroke
                 byte[] bytes = Convert.FromBase64String(strokeImage);
-                var memStream = new MemoryStream(bytes);
-                Bitmap source = new Bitmap(memStream);
-                Bitmap bmp = (Bitmap)source.Clone();
+                using var memStream = new MemoryStream(bytes);
+                using Bitmap source = new Bitmap(memStream);
+                using Bitmap bmp = (Bitmap)source.Clone();
 
                 // image =>
-                Bitmap h = new Bitmap(bmp);
+                using Bitmap h = new Bitmap(bmp);
                 Graphics hBG = Graphics.FromImage(h);
                 hBG.FillRectangle(Brushes.White, 0, 0, h.Width, h.Height);
                 hBG.DrawImageUnscaled(bmp, 0, 0, h.Width, h.Height);
                 hBG.Dispose();
 
-                if (OpenClipboard(hWnd) && EmptyClipboard())
+                isClipboardOpen = OpenClipboard(hWnd);
+                if (isClipboardOpen && EmptyClipboard())
                 {
                     if (strokeImage != string.Empty)
                     {
@@ -255,14 +257,25 @@ namespace Agent
                         SetClipboardData(CF_BITMAP, picDC);
                         gpic.ReleaseHdc(pichDCScr);
                         gfx.ReleaseHdc(windowHDC);
+                        gpic.Dispose();
+                        DeleteObject(PICHBitmapScr);
+                        DeleteDC(hMemDC);
                     }
-                    CloseClipboard();
+                }
+                else
+                {
+                    return false;
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine("MakeClipboard: Render() failed. : {0}", e.Message);
                 return false;
+            }
+            finally
+            {
+                if (isClipboardOpen)
+                    CloseClipboard();
             }
 
             return true;

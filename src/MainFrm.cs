@@ -164,6 +164,8 @@ namespace Agent
         public int currentScene = -1;
 
         private System.Drawing.Text.PrivateFontCollection fonts = new System.Drawing.Text.PrivateFontCollection();
+        // GDI+ reads a memory font from its buffer for as long as the collection lives: freed at Dispose.
+        private List<IntPtr> fontBuffers = new List<IntPtr>();
 
         public Color colorTitle = Color.FromArgb(40, 58, 95);
         public Point locationTitle = new Point(36, 30);
@@ -541,7 +543,13 @@ namespace Agent
 
         private void OnTimerBatteryCheck(Object sender, ElapsedEventArgs e)
         {
-            foreach (var pen in penList)
+            SollaTro[] pens;
+            lock (pensLock)
+            {
+                pens = penList.ToArray();
+            }
+
+            foreach (var pen in pens)
             {
                 if (pen.isConnected)
                 {
@@ -563,7 +571,8 @@ namespace Agent
         private void SetAutoConnect()
         {
             lockHandleConnection = new AutoResetEvent(false);
-            Task.Factory.StartNew(() => { AutoConnect(); });
+            AutoResetEvent handleConnection = lockHandleConnection;
+            Task.Factory.StartNew(() => { AutoConnect(handleConnection); });
             sentry.AddBreadcrumb("auto connection started");
         }
 
@@ -578,14 +587,14 @@ namespace Agent
             }
         }
 
-        private void AutoConnect()
+        private void AutoConnect(AutoResetEvent handleConnection)
         {
             if (!isLogin)
                 return;
 
             bool isFirst = true;
 
-            while (isRun)
+            while (isRun && isLogin && handleConnection == lockHandleConnection)
             {
                 if (!isFirst)
                 {
@@ -595,7 +604,13 @@ namespace Agent
 
                 if (isLogin)
                 {
-                    foreach (var pen in penList)
+                    SollaTro[] pens;
+                    lock (pensLock)
+                    {
+                        pens = penList.ToArray();
+                    }
+
+                    foreach (var pen in pens)
                     {
                         if (!pen.isConnected)
                         {
@@ -630,7 +645,7 @@ namespace Agent
 
                 if (penListIsEmpty)
                 {
-                    lockHandleConnection.WaitOne();
+                    handleConnection.WaitOne();
                 }
             }
         }
@@ -678,7 +693,7 @@ namespace Agent
             sentry.AddBreadcrumb("login as guest");
         }
 
-        private void CreateHandle(Session session, object obj = null)
+        private bool CreateHandle(Session session, object obj = null)
         {
             sentry.AddBreadcrumb("create handle");
 
@@ -696,8 +711,13 @@ namespace Agent
                         if (session == null)
                         {
                             Logout();
-                            return;
+                            return false;
                         }
+                    }
+                    else
+                    {
+                        Logout();
+                        return false;
                     }
                 }
             }
@@ -715,6 +735,7 @@ namespace Agent
                 PrimaryDbCommand.CommandText = string.Format("UPDATE extra SET value = '{0}' WHERE id = 'handleId'", handleRes.handleId);
                 PrimaryDbCommand.ExecuteNonQuery();
             }
+            return true;
         }
 
         public void Login(Session session, bool isAdd = true)
@@ -758,7 +779,8 @@ namespace Agent
                 object result = PrimaryDbCommand.ExecuteScalar();
                 if (result == null || result == DBNull.Value || (string)result == "")
                 {
-                    CreateHandle(session);
+                    if (!CreateHandle(session))
+                        return;
                 }
                 else
                 {
@@ -767,7 +789,8 @@ namespace Agent
                     UserDatahandleRes handle = DataCtrl.GetInstance().GetHandleData(int.Parse(handleId));
                     if (handle == null)
                     {
-                        CreateHandle(session, result);
+                        if (!CreateHandle(session, result))
+                            return;
                     }
                     else
                     {
@@ -855,6 +878,7 @@ namespace Agent
 
             CloseWebSocket();
             isLogin = false;
+            lockHandleConnection?.Set();
         }
 
         private void cbAccount_SelectedIndexChanged(object sender, EventArgs e)
@@ -954,7 +978,7 @@ namespace Agent
 
             fonts.AddMemoryFont(dataPointer, Resources.NanumBarunGothicBold.Length);
             AddFontMemResourceEx(dataPointer, (uint)Resources.NanumBarunGothicBold.Length, IntPtr.Zero, ref fontData1);
-            Marshal.FreeCoTaskMem(dataPointer);
+            fontBuffers.Add(dataPointer);
 
             uint fontData2 = 0;
             var fontData3 = Resources.NanumBarunGothic;
@@ -965,7 +989,7 @@ namespace Agent
 
             fonts.AddMemoryFont(dataPointer1, Resources.NanumBarunGothic.Length);
             AddFontMemResourceEx(dataPointer1, (uint)Resources.NanumBarunGothic.Length, IntPtr.Zero, ref fontData2);
-            Marshal.FreeCoTaskMem(dataPointer1);
+            fontBuffers.Add(dataPointer1);
 
             largeTitle = new Font(fonts.Families[0], 30f, FontStyle.Bold, GraphicsUnit.Pixel);
             title = new Font(fonts.Families[0], 25f, FontStyle.Bold, GraphicsUnit.Pixel);
@@ -1471,7 +1495,7 @@ namespace Agent
                         string[] files = Directory.GetFiles(bookDir, "*.nproj");
                         if (files.Length == 0)
                         {
-                            WebClient webClient = new WebClient();
+                            using WebClient webClient = new WebClient();
                             string zipUri;
                             using (SQLiteCommand zipCommand = new SQLiteCommand(NotesDbConn))
                             {
@@ -1496,6 +1520,10 @@ namespace Agent
                         NProj231 bookInfo = book as NProj231;
                         this.bookInfo.Add(noteKey, bookInfo);
                         File.Delete(zipFile);
+                    }
+                    else
+                    {
+                        return false;
                     }
                 }
             }
@@ -2128,7 +2156,10 @@ namespace Agent
 
             if (penList.Find(x => x.mac == data.mac) == null)
             {
-                penList.Add(data);
+                lock (pensLock)
+                {
+                    penList.Add(data);
+                }
 
                 string encryptedPassword = "";
                 if (!string.IsNullOrEmpty(data.password))
@@ -2159,7 +2190,10 @@ namespace Agent
 
             int penListIndex = penList.FindIndex(x => x.mac == data.mac);
             data.Disconnect(false);
-            penList.Remove(penList[penListIndex]);
+            lock (pensLock)
+            {
+                penList.Remove(penList[penListIndex]);
+            }
 
             using (SQLiteCommand command = new SQLiteCommand(PrimaryDbConn))
             {
@@ -2657,6 +2691,20 @@ namespace Agent
                                 {
                                     InsertStrokesFromInkServer(getDataRes);
                                 }
+                                else
+                                {
+                                    Settings.Instance.SyncState = 100;
+                                    Settings.Instance.SyncErrorCode = 32;
+                                    Console.WriteLine("*** Download stroke data failed!");
+
+                                    BeginInvoke((MethodInvoker)(() =>
+                                    {
+                                        RightSettingPanel.GetInstance().RefreshPanels();
+                                    }));
+
+                                    RollbackTransaction(PrimaryDbConn);
+                                    return;
+                                }
                             }
 
                             int dataPointerInt = int.Parse(getDataRes.nextDataPointer);
@@ -2746,8 +2794,8 @@ namespace Agent
                         }
                         Console.WriteLine("Audio download complete.");
 
-                        SQLiteCommand cmdPages = new SQLiteCommand(PrimaryDbConn);
-                        SQLiteCommand cmdStrokes = new SQLiteCommand(PrimaryDbConn);
+                        using SQLiteCommand cmdPages = new SQLiteCommand(PrimaryDbConn);
+                        using SQLiteCommand cmdStrokes = new SQLiteCommand(PrimaryDbConn);
 
                         cmdPages.CommandText = ("SELECT * FROM pages");
                         SQLiteDataReader rdrPages = cmdPages.ExecuteReader();
@@ -2999,6 +3047,7 @@ namespace Agent
                                             Settings.Instance.SyncState = 100;
                                             Settings.Instance.SyncErrorCode = 512;
                                             Console.WriteLine("*** Upload audio meta data failed!");
+                                            rdrBookCode.Close();
 
                                             BeginInvoke((MethodInvoker)(() =>
                                             {
@@ -3464,6 +3513,8 @@ namespace Agent
                 components.Dispose();
             }
             base.Dispose(disposing);
+            fonts.Dispose();
+            fontBuffers.ForEach(Marshal.FreeCoTaskMem);
         }
 
         #region Windows Form Designer generated code

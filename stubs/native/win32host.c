@@ -193,6 +193,11 @@ void *CreateCompatibleDC(void *hdc)
     return new_obj(OBJ_DC);
 }
 
+BOOL DeleteDC(void *hdc)
+{
+    return delete_obj(hdc, OBJ_DC);
+}
+
 void *CreateCompatibleBitmap(void *hdc, int nWidth, int nHeight)
 {
     struct gdiobj *o;
@@ -219,6 +224,11 @@ void *SelectObject(void *hdc, void *hgdiobj)
     old = dc->selected;
     dc->selected = bmp;
     return old;
+}
+
+BOOL DeleteObject(void *hObject)
+{
+    return delete_obj(hObject, OBJ_BITMAP);
 }
 
 BOOL BitBlt(void *hdc, int x, int y, int cx, int cy, void *hdcSrc, int x1, int y1, uint32_t rop)

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Agent;
+using Agent.InkServer;
 using Agent.Models;
 using Agent.Panels;
 using Xunit;
@@ -59,6 +60,27 @@ namespace PenManager.Tests
         }
 
         [Fact]
+        public void ALoginWhoseDataHandleCannotBeMadeEndsAtTheLoginPanel()
+        {
+            SignIn("btnGoogleLogin");
+            Session session = Settings.Instance.CurrentAccount;
+            string server = InkConfig.serverURL;
+            // Nothing answers there: a network error, not an invalid token.
+            InkConfig.serverURL = "127.0.0.1:9";
+            try
+            {
+                IAsyncResult login = app.Main.BeginInvoke((Action)(() => app.Main.Login(session, false)));
+                AppFixture.WaitFor(() => login.IsCompleted);
+            }
+            finally
+            {
+                InkConfig.serverURL = server;
+            }
+            Assert.False(app.Main.isLogin);
+            Assert.True(app.UI(() => LoginPanel.GetInstance().Visible));
+        }
+
+        [Fact]
         public void SyncUploadsStrokesAndAudioAndAFreshDatabaseOfTheAccountGetsThemBack()
         {
             SignIn("btnGoogleLogin");
@@ -79,6 +101,26 @@ namespace PenManager.Tests
             Assert.Equal(stroke.uptime.ToString(), Scalar("SELECT uptime FROM strokes WHERE downtime = '" + t + "'"));
             Assert.Equal("3.27.603.2", Scalar("SELECT bookcode FROM strokes WHERE downtime = '" + t + "'"));
             Assert.Equal(sound, File.ReadAllBytes(audio));
+        }
+
+        [Fact]
+        public void SyncBeforeTheNoteListIsLoadedUploadsTheStrokes()
+        {
+            AppFixture.WaitFor(() => app.Main.isSetAllNote);
+            SignIn("btnGoogleLogin");
+            // A note whose info has not been read yet.
+            Stroke stroke = NewStroke(1, DateTimeOffset.Now.ToUnixTimeMilliseconds(), 10f, 20f, 30f, 40f);
+            stroke.book = 604;
+            app.UI(() => app.Main.InsertStroke("02:50:4d:00:00:01", stroke));
+            app.Main.isSetAllNote = false;
+            try
+            {
+                Sync();
+            }
+            finally
+            {
+                app.Main.isSetAllNote = true;
+            }
         }
 
         [Fact]
