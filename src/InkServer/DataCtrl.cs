@@ -168,9 +168,16 @@ namespace Agent.InkServer
                         using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                         {
                             string result = sr.ReadToEnd();
-                            JObject ResultJson = JObject.Parse(result);
+                            try
+                            {
+                                JObject ResultJson = JObject.Parse(result);
 
-                            errorMessage = (string)ResultJson["error"];
+                                errorMessage = (string)ResultJson["error"];
+                            }
+                            catch
+                            {
+                                errorMessage = "unknoen";
+                            }
 
                         }
 
@@ -315,6 +322,8 @@ namespace Agent.InkServer
                     if (resultJson.TryGetValue("nextPageToken", out JToken uri) && (string)uri != null)
                     {
                         var result2 = GetFileList((string)uri);
+                        if (result2 == null)
+                            return null;
                         fileList.AddRange(result2);
                     }
 
@@ -332,10 +341,24 @@ namespace Agent.InkServer
                         using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                         {
                             string result = sr.ReadToEnd();
-                            JObject resultJson = JObject.Parse(result);
-                            errorMessage = (string)resultJson["error"];
-                            errorCode = (int)resultJson["status"];
-
+                            JObject resultJson = null;
+                            try
+                            {
+                                resultJson = JObject.Parse(result);
+                                errorMessage = (string)resultJson["error"];
+                            }
+                            catch
+                            {
+                                errorMessage = "unknoen";
+                            }
+                            try
+                            {
+                                errorCode = (int)resultJson["status"];
+                            }
+                            catch
+                            {
+                                errorCode = 99999;
+                            }
                         }
                     }
                 }
@@ -563,9 +586,10 @@ namespace Agent.InkServer
                         using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                         {
                             string result = sr.ReadToEnd();
-                            JObject resultJson = JObject.Parse(result);
+                            JObject resultJson = null;
                             try
                             {
+                                resultJson = JObject.Parse(result);
                                 errorMessage = (string)resultJson["error"];
                             }
                             catch

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Agent;
 using Agent.Models;
 using Agent.Panels;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace PenManager.Tests
@@ -98,6 +99,35 @@ namespace PenManager.Tests
             {
                 Process.Start(new ProcessStartInfo("bash", "\"" + start + "\"") { UseShellExecute = false }).WaitForExit();
             }
+        }
+
+        [Fact]
+        public void AnErrorPageFromTheServerEndsTheSyncWithItsOwnErrorAndAFailingFileListPageStopsNoUpload()
+        {
+            SignIn("btnGoogleLogin");
+            const string page = "<html><body>502 Bad Gateway</body></html>";
+            AppFixture.WithServerSettings(settings =>
+                settings["fail"] = new JObject { ["/inkstore/v1/handle/" + Settings.Instance.DataHandle + "/data"] = new JObject { ["status"] = 502, ["body"] = page } }, () =>
+            {
+                app.Main.DataSync(true);
+                Assert.Equal(100, Settings.Instance.SyncState);
+                string expected = AppFixture.Str("SYNC_ErrorSrtokeDownload");
+                AppFixture.WaitFor(() => app.UI(() => AppFixture.Get<Label>(RightSettingPanel.GetInstance(), "labelSyncError").Text) == expected);
+            });
+
+            // Two files on the server make a file list of two pages of one; the second one fails.
+            string dir = Path.GetDirectoryName(DbFile());
+            long t = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+            File.WriteAllBytes(Path.Combine(dir, t + "_0.m4a"), Guid.NewGuid().ToByteArray());
+            File.WriteAllBytes(Path.Combine(dir, t + 1 + "_0.m4a"), Guid.NewGuid().ToByteArray());
+            Sync();
+            app.UI(() => app.Main.InsertStroke("02:50:4d:00:00:01", NewStroke(2, t, 10f, 20f, 30f, 40f)));
+            AppFixture.WithServerSettings(settings =>
+            {
+                settings["pageSize"] = 1;
+                settings["fail"] = new JObject { ["/storage/v1/file?nextPageToken=1"] = new JObject { ["status"] = 502, ["body"] = page } };
+            }, Sync);
+            Assert.Equal(1L, (long)Scalar("SELECT datapointer FROM strokes WHERE downtime = '" + t + "'"));
         }
 
         [Fact]
