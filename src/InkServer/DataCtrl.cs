@@ -286,7 +286,7 @@ namespace Agent.InkServer
             string url = "https://" + InkConfig.serverURL + storageEndPoint;
 
             if (nextPageToken != null && nextPageToken != "")
-                url += "?nextPageToken=" + nextPageToken;
+                url += "?nextPageToken=" + Uri.EscapeDataString(nextPageToken);
 
             System.Net.HttpWebRequest getFileListRequest = (HttpWebRequest)WebRequest.Create(url);
             getFileListRequest.Method = "GET";
@@ -377,7 +377,7 @@ namespace Agent.InkServer
             putRequest.Headers.Add("Authorization", "Bearer " + accessToken);
             putRequest.ContentType = "application/x-www-form-urlencoded";
 
-            string postData = "fileName=" + filename + "&mimeType=" + mimeType;
+            string postData = "fileName=" + Uri.EscapeDataString(filename) + "&mimeType=" + Uri.EscapeDataString(mimeType);
             byte[] data = Encoding.UTF8.GetBytes(postData);
 
             putRequest.Method = "POST";
@@ -533,6 +533,7 @@ namespace Agent.InkServer
                             using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                             {
                                 var result = sr.ReadToEnd();
+                                errorMessage = result;
                             }
                         }
                     }

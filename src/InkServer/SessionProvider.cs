@@ -72,7 +72,6 @@ namespace Agent.InkServer
             {
                 http.Abort();
                 http = null;
-                return false;
             }
 
 
@@ -247,7 +246,7 @@ namespace Agent.InkServer
                 }
                 finally
                 {
-                    if (http != null)
+                    if (isLogin && http != null)
                     {
                         http.Abort();
                         http = null;
