@@ -168,9 +168,16 @@ namespace Agent.InkServer
                         using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                         {
                             string result = sr.ReadToEnd();
-                            JObject ResultJson = JObject.Parse(result);
+                            try
+                            {
+                                JObject ResultJson = JObject.Parse(result);
 
-                            errorMessage = (string)ResultJson["error"];
+                                errorMessage = (string)ResultJson["error"];
+                            }
+                            catch
+                            {
+                                errorMessage = "unknoen";
+                            }
 
                         }
 
@@ -279,7 +286,7 @@ namespace Agent.InkServer
             string url = "https://" + InkConfig.serverURL + storageEndPoint;
 
             if (nextPageToken != null && nextPageToken != "")
-                url += "?nextPageToken=" + nextPageToken;
+                url += "?nextPageToken=" + Uri.EscapeDataString(nextPageToken);
 
             System.Net.HttpWebRequest getFileListRequest = (HttpWebRequest)WebRequest.Create(url);
             getFileListRequest.Method = "GET";
@@ -315,6 +322,8 @@ namespace Agent.InkServer
                     if (resultJson.TryGetValue("nextPageToken", out JToken uri) && (string)uri != null)
                     {
                         var result2 = GetFileList((string)uri);
+                        if (result2 == null)
+                            return null;
                         fileList.AddRange(result2);
                     }
 
@@ -332,10 +341,24 @@ namespace Agent.InkServer
                         using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                         {
                             string result = sr.ReadToEnd();
-                            JObject resultJson = JObject.Parse(result);
-                            errorMessage = (string)resultJson["error"];
-                            errorCode = (int)resultJson["status"];
-
+                            JObject resultJson = null;
+                            try
+                            {
+                                resultJson = JObject.Parse(result);
+                                errorMessage = (string)resultJson["error"];
+                            }
+                            catch
+                            {
+                                errorMessage = "unknoen";
+                            }
+                            try
+                            {
+                                errorCode = (int)resultJson["status"];
+                            }
+                            catch
+                            {
+                                errorCode = 99999;
+                            }
                         }
                     }
                 }
@@ -354,7 +377,7 @@ namespace Agent.InkServer
             putRequest.Headers.Add("Authorization", "Bearer " + accessToken);
             putRequest.ContentType = "application/x-www-form-urlencoded";
 
-            string postData = "fileName=" + filename + "&mimeType=" + mimeType;
+            string postData = "fileName=" + Uri.EscapeDataString(filename) + "&mimeType=" + Uri.EscapeDataString(mimeType);
             byte[] data = Encoding.UTF8.GetBytes(postData);
 
             putRequest.Method = "POST";
@@ -510,6 +533,7 @@ namespace Agent.InkServer
                             using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                             {
                                 var result = sr.ReadToEnd();
+                                errorMessage = result;
                             }
                         }
                     }
@@ -563,9 +587,10 @@ namespace Agent.InkServer
                         using (StreamReader sr = new StreamReader(response.GetResponseStream()))
                         {
                             string result = sr.ReadToEnd();
-                            JObject resultJson = JObject.Parse(result);
+                            JObject resultJson = null;
                             try
                             {
+                                resultJson = JObject.Parse(result);
                                 errorMessage = (string)resultJson["error"];
                             }
                             catch
