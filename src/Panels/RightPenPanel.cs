@@ -111,11 +111,12 @@ namespace Agent.Panels
             penListPanel.Controls.Add(panelRegisterdPen);
 
             // AutoScroll is turned off first so the horizontal scroll settings below are not
-            // recalculated by the panel.
+            // recalculated by the panel, then back on so the list scrolls vertically.
             penListPanel.AutoScroll = false;
             penListPanel.HorizontalScroll.Enabled = false;
             penListPanel.HorizontalScroll.Visible = false;
             penListPanel.HorizontalScroll.Maximum = 0;
+            penListPanel.AutoScroll = true;
 
             RefreshPanels();
         }
@@ -171,6 +172,11 @@ namespace Agent.Panels
         {
             panelRegisterdPen.Controls.Clear();
             penListPanel.Controls.Clear();
+            // The removed rows are disposed, so each rebuild releases their window handles.
+            foreach (var panel in connectedList)
+                panel.Dispose();
+            foreach (var panel in disconnectedList)
+                panel.Dispose();
             connectedList.Clear();
             disconnectedList.Clear();
 

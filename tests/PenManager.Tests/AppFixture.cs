@@ -20,11 +20,24 @@ namespace PenManager.Tests
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "pm-tests-" + Guid.NewGuid().ToString("N"));
         public readonly string SettingsFile = Path.Combine(Application.StartupPath, "settings");
         public MainFrm Main => MainFrm.GetInstance();
+        /// <summary>The MACs of the spare pens added to the copy of pens.json: "Spare Pen 1" and on.</summary>
+        public static readonly string[] Spares = Enumerable.Range(1, 6).Select(i => "02:50:4D:00:01:0" + i).ToArray();
 
         public AppFixture()
         {
             Directory.CreateDirectory(Dir);
-            File.Copy(Path.Combine(Top, "stubs", "pens.json"), Path.Combine(Dir, "pens.json"));
+            // The pens of stubs/pens.json, then spare pens like the plate pen without its strokes, so
+            // that the pen list can hold more rows than fit.
+            JObject pens = JObject.Parse(File.ReadAllText(Path.Combine(Top, "stubs", "pens.json")));
+            for (int i = 0; i < Spares.Length; i++)
+            {
+                JObject spare = (JObject)pens["Pens"][1].DeepClone();
+                spare["Name"] = "Spare Pen " + (i + 1);
+                spare["MacAddress"] = Spares[i];
+                spare["Strokes"] = new JArray();
+                ((JArray)pens["Pens"]).Add(spare);
+            }
+            File.WriteAllText(Path.Combine(Dir, "pens.json"), pens.ToString());
             Environment.SetEnvironmentVariable("PEN_STUB_FILE", Path.Combine(Dir, "pens.json"));
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Top, "stubs", "browser") + ":" + Environment.GetEnvironmentVariable("PATH"));
             File.Delete(SettingsFile);
