@@ -101,8 +101,8 @@ namespace Agent.Panels
             // threads are marshalled to the UI thread.
             if (this.InvokeRequired)
             {
-                this.Invoke((MethodInvoker)delegate {
-                    AddApp(appName, iconOn, iconOff, id);
+                return (bool)this.Invoke((Func<bool>)delegate {
+                    return AddApp(appName, iconOn, iconOff, id);
                 });          
             }
             else

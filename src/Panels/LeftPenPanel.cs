@@ -174,6 +174,9 @@ namespace Agent.Panels
 
         public void Clear()
         {
+            // The tiles are disposed, which also takes them out of penListPanel.
+            foreach (var tile in listPen)
+                tile.Dispose();
             listPen.Clear();
             listPenData.Clear();
             RefreshPanels();

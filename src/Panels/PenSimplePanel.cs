@@ -104,7 +104,7 @@ namespace Agent.Panels
             imgBattery.Location = new Point(labelBattery1.Location.X + size2.Width, labelBattery1.Location.Y);
             labelMacAddress.Text = data.mac == null ? "" : data.mac;
 
-            // The ranges are tested in order. Only exactly 128 gets the charging icon [3], and
+            // The ranges are tested in order. 128 and up (charging) gets the charging icon [3], and
             // every other value above 80 gets [2].
             if (data.battery <= 30)
             {
@@ -114,7 +114,7 @@ namespace Agent.Panels
             {
                 imgBattery.Image = MainFrm.GetInstance().ic_battery_s[1];
             }
-            else if (data.battery == 128)
+            else if (data.battery >= 128)
             {
                 imgBattery.Image = MainFrm.GetInstance().ic_battery_s[3];
             }
@@ -180,7 +180,7 @@ namespace Agent.Panels
             // row is highlighted.
             if(this.BackColor == MainFrm.GetInstance().bg3)
             {
-                ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle, MainFrm.GetInstance().l1, 1, ButtonBorderStyle.Solid,
+                ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, MainFrm.GetInstance().l1, 1, ButtonBorderStyle.Solid,
                                             MainFrm.GetInstance().l1, 1, ButtonBorderStyle.Solid,
                                             MainFrm.GetInstance().l1, 1, ButtonBorderStyle.Solid,
                                             MainFrm.GetInstance().l1, 1, ButtonBorderStyle.Solid);

@@ -290,15 +290,15 @@ namespace Agent.Panels
             imgBatteryLevel.Location = new Point(panelBattery.Size.Width - 20 - 60, imgBatteryLevel.Location.Y);
 
 
-            // Free share of memory, rounded half up and then turned into used space: 37 free of
-            // 100 gives 37.5, then 62.5 used, shown as 62. When both values are 0 the division
+            // Free share of memory, turned into used space and rounded half up: 37 free of 100
+            // gives 63 used, plus 0.5 is 63.5, shown as 63. When both values are 0 the division
             // gives NaN, which counts as 0 free, so the panel shows 100 % used.
-            float percent = (((float)BindedPen.memoryFree / (float)BindedPen.memoryTotal * (float)100.0) + 0.5f);
+            float percent = ((float)BindedPen.memoryFree / (float)BindedPen.memoryTotal * (float)100.0);
             if (float.IsNaN(percent))
             {
                 percent = 0.0f;
             }
-            percent = ((float)100.0 - percent);
+            percent = ((float)100.0 - percent + 0.5f);
             labelFreeSpace.Text = string.Format("{0} / 100 %", (int)percent);
             labelFreePercent.Text = string.Format("{0} %", (int)percent);
 
@@ -306,9 +306,9 @@ namespace Agent.Panels
             // Centres the percent text inside the 60x60 graph image.
             labelFreePercent.Location = new Point((30 - sz.Width / 2), (30 - sz.Height / 2));
 
-            // With free memory no larger than total, the used value stays between -0.5 and 99.5,
-            // so the step is 0 to 9. Only the NaN case gives 100, which is step 10, so ic_graph is
-            // indexed up to 10.
+            // With free memory no larger than total, the used value stays between 0.5 and 100.5,
+            // so the step is 0 to 10: only a full pen (or the NaN case) gives 100, step 10, so
+            // ic_graph is indexed up to 10.
             int step = (int)(percent / 10f);
             imgFreeStorage.Image = MainFrm.GetInstance().ic_graph[step];
             imgFreeStorage.Location = new Point(panelSpace.Size.Width - 20 - 60, imgFreeStorage.Location.Y);
@@ -467,18 +467,18 @@ namespace Agent.Panels
             {
                 oldPassword = dlg.oldPassword;
                 newPassword = dlg.newPassword;
-                tbNewPassword.Text = string.IsNullOrEmpty(newPassword) ? Str.PEN_PasswordNotUsing : "●●●●";
                 // The local database is written only after the pen accepts the change. The new
                 // password is stored encrypted with the settings key, in the row whose mac
                 // matches. If no row matches, nothing is written.
                 if (BindedPen.ChangePassword(oldPassword, newPassword))
                 {
+                    tbNewPassword.Text = string.IsNullOrEmpty(newPassword) ? Str.PEN_PasswordNotUsing : "●●●●";
                     new ToastMessage(Str.DLG_ChangePasswordComplete, 1500, true);
                     // Without an open primary connection, the pen's password changes but nothing
                     // is stored locally.
                     if (MainFrm.GetInstance().PrimaryDbConn != null)
                     {
-                        SQLiteCommand cmd = new SQLiteCommand(MainFrm.GetInstance().PrimaryDbConn);
+                        using SQLiteCommand cmd = new SQLiteCommand(MainFrm.GetInstance().PrimaryDbConn);
                         string encryptedPwd = Encryption.Encrypt(newPassword, MainFrm.GetInstance().encryptKeySettings);
                         cmd.CommandText = "UPDATE pens SET password = @password WHERE mac = @mac";
                         cmd.Parameters.AddWithValue("@password", encryptedPwd);

@@ -315,21 +315,21 @@ namespace Agent.Panels
                 string maxText = string.Format("GB / {0:f2} GB", max);
                 labelMaxSpace.Text = maxText;
 
-                // This value is the used share, not the free one: the free share plus 0.5 is taken
-                // from 100 and then truncated, so the result comes out rounded to the nearest
-                // whole percent. For 16 GB total and 10 GB free, 62.5 + 0.5 = 63 and 100 - 63 =
-                // 37, so the label shows "37 %".
-                var percent = (float)data.memoryFree / (float)data.memoryTotal * 100.0f + 0.5f;
-                percent = 100 - percent;
+                // This value is the used share, not the free one: the free share is taken from 100
+                // and 0.5 added before truncating, so the result comes out rounded to the nearest
+                // whole percent. For 16 GB total and 10 GB free, 100 - 62.5 = 37.5 and 37.5 + 0.5
+                // = 38, so the label shows "38 %".
+                var percent = (float)data.memoryFree / (float)data.memoryTotal * 100.0f;
+                percent = 100 - percent + 0.5f;
 
                 labelFreePercent.Text = string.Format("{0} %", (int)percent);
 
                 textSize = TextRenderer.MeasureText(labelFreePercent.Text, labelFreePercent.Font);
                 labelFreePercent.Location = new Point(30 - textSize.Width / 2, 30 - textSize.Height / 2 + 1);
 
-                // Picks one of ten graph images by tens of percent used. 37 gives 3; a full drive
-                // gives 99.5, shown as 99, index 9; an empty drive gives -0.5, which the casts
-                // truncate toward zero to 0 and index 0.
+                // Picks one of the graph images by tens of percent used. 38 gives 3; a full drive
+                // gives 100.5, shown as 100, index 10; an empty drive gives 0.5, shown as 0, index
+                // 0.
                 int index = (int)(percent / 10f);
                 imgFreeStorage2.Image = MainFrm.GetInstance().ic_graph[index];
                 imgFreeStorage2.Location = new Point(panelSpace.Size.Width - 80, 10);
@@ -493,7 +493,7 @@ namespace Agent.Panels
                 {
                     if(MainFrm.GetInstance().MessageBoxShow(Str.DLG_RecoDataTransfer, MessageBoxButtons.YesNo, MessageBoxIcon.None) == DialogResult.Yes)
                     {
-                        DlgR100DataTransfer dialog = new DlgR100DataTransfer(data);
+                        using DlgR100DataTransfer dialog = new DlgR100DataTransfer(data);
                         dialog.ShowDialog();
                     }
                 }
@@ -579,7 +579,7 @@ namespace Agent.Panels
         {
             int borderWidth = 1;
             Color borderColor = MainFrm.GetInstance().l2;
-            ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle,
+            ControlPaint.DrawBorder(e.Graphics, panelNotice.ClientRectangle,
                 borderColor, borderWidth, ButtonBorderStyle.Solid, // left
                 borderColor, borderWidth, ButtonBorderStyle.Solid, // top
                 borderColor, borderWidth, ButtonBorderStyle.Solid, // right

@@ -448,7 +448,7 @@ namespace Agent.Panels
                 return;
             }
 
-            FolderBrowserDialog folderDialog = new FolderBrowserDialog();
+            using FolderBrowserDialog folderDialog = new FolderBrowserDialog();
             DialogResult result = folderDialog.ShowDialog();
 
             if (result == DialogResult.OK)
@@ -561,8 +561,8 @@ namespace Agent.Panels
             int borderWidth = 1;
             
             Color borderColor = MainFrm.GetInstance().l2;
-            // Draws a 1 px border in colour l2 on all four sides of the painted area.
-            ControlPaint.DrawBorder(e.Graphics, e.ClipRectangle, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid);
+            // Draws a 1 px border in colour l2 on all four sides of the box.
+            ControlPaint.DrawBorder(e.Graphics, tbSaveLocation.ClientRectangle, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid, borderColor, borderWidth, ButtonBorderStyle.Solid);
         }
 
         private void cbAutoStart_CheckedChanged(object sender, EventArgs e)
