@@ -446,7 +446,8 @@ namespace Agent.Models
 
             bool isNotePlate = false;
             var myPlate = plateScale.FirstOrDefault(x => x.Key == bookCode);
-            dotTimer?.Dispose();
+            if (myPlate.Key == null || Settings.Instance.PenMode != Settings.PEN_MODE.PEN)
+                dotTimer?.Dispose();
             if (myPlate.Key != null)
             {
                 stroke.Clear();
@@ -459,7 +460,7 @@ namespace Agent.Models
                 driverScaleH = myPlate.Value.h;
 
                 //Timer 기능 사용여부 체크
-                if (Settings.Instance.PenMode == Settings.PEN_MODE.PEN)
+                if (Settings.Instance.PenMode == Settings.PEN_MODE.PEN && !dotTimer.Enabled)
                 {
                     dotTimer = new System.Timers.Timer(timerDelay);
                     dotTimer.Elapsed += new ElapsedEventHandler(OnTimerDot);
@@ -633,11 +634,20 @@ namespace Agent.Models
                         if (MainFrm.GetInstance().PrimaryDbConn != null)
 
                         {
-                            SQLiteCommand command = new SQLiteCommand(MainFrm.GetInstance().PrimaryDbConn);
-                            command.CommandText = "UPDATE pens SET password = @password WHERE mac = @mac";
-                            command.Parameters.AddWithValue("@password", password);
-                            command.Parameters.AddWithValue("@mac", mac);
-                            command.ExecuteNonQuery();
+                            using (SQLiteCommand command = new SQLiteCommand(MainFrm.GetInstance().PrimaryDbConn))
+                            {
+                                try
+                                {
+                                    command.CommandText = "UPDATE pens SET password = @password WHERE mac = @mac";
+                                    command.Parameters.AddWithValue("@password", password);
+                                    command.Parameters.AddWithValue("@mac", mac);
+                                    command.ExecuteNonQuery();
+                                }
+                                catch (SQLiteException e)
+                                {
+                                    SentryService.Instance.Capture(e, null);
+                                }
+                            }
                         }
                     }
                     Util.PlaySound(MainFrm.SOUND.CONNECT);
@@ -656,6 +666,10 @@ namespace Agent.Models
 
                 lastFirmVersion = Util.GetLastFirmVersion(subName);
                 Console.WriteLine(subName + " lastVersion: " + lastFirmVersion);
+            }
+            else if (type == TYPE.HID)
+            {
+                HIDPenClient.Disconnect();
             }
             else
             {
@@ -716,9 +730,9 @@ namespace Agent.Models
                             // 신규펜일 경우 profile 에 penName 을 subName 으로 덮어 씌움
                             if (string.IsNullOrEmpty(profileName))
                             {
+                                ChangePenName(subName);
                                 isInitialSetName = true;
                                 profileName = subName;
-                                ChangePenName(subName);
                             }
 
                             // DB update
@@ -1076,6 +1090,7 @@ namespace Agent.Models
                 {
                     if (MainFrm.GetInstance().PrimaryDbConn == null)
                     {
+                        state = CONNETCTION_STATE.WAITING;
                         return;
                     }
 
