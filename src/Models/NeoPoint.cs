@@ -14,6 +14,9 @@ namespace Agent.Models
 
         public float cpInX, cpInY, cpOutX, cpOutY;
 
+        /// <summary>Marks a point that NeoStroke.preprocessPoints inserted at a corner.</summary>
+        public bool isSplit;
+
         /// <summary>
         /// Upper bound for widthHalf; the lower bound below is one thousandth of it, so a clamped
         /// width is never zero.
@@ -42,6 +45,7 @@ namespace Agent.Models
             cpInY = other.cpInY;
             cpOutX = other.cpOutX;
             cpOutY = other.cpOutY;
+            isSplit = other.isSplit;
         }
 
         public NeoPoint(float x, float y, float widthHalf, byte timeDelta = 0)
@@ -176,6 +180,7 @@ namespace Agent.Models
             this.cpInY = other.cpInY;
             this.cpOutX = other.cpOutX;
             this.cpOutY = other.cpOutY;
+            this.isSplit = other.isSplit;
         }
 
         /// <summary>

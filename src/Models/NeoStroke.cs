@@ -19,18 +19,20 @@ namespace Agent.Models
         public bool cpRecalcRequired { get; set; }
 
         /// <summary>
-        /// createUuid is not read here, so uuid stays null until it is assigned or clear() runs.
+        /// Without createUuid, uuid stays null until it is assigned or clear() runs.
         /// </summary>
         public NeoStroke(bool createUuid = false)
         {
+            if (createUuid)
+                this.uuid = Guid.NewGuid().ToString();
             this.thickness = 1;
             this.color = 0;
             this.cpRecalcRequired = true;
         }
 
         /// <summary>
-        /// The finalizer only empties this list and resets attributes; it frees nothing outside the
-        /// object.
+        /// The finalizer only empties this list and its outline and resets attributes; it frees
+        /// nothing outside the object.
         /// </summary>
         ~NeoStroke()
         {
@@ -57,8 +59,7 @@ namespace Agent.Models
         }
 
         /// <summary>
-        /// Replaces the points with the filtered list; cpRecalcRequired is not set here, so a
-        /// cached outline stays until something else sets the flag.
+        /// Replaces the points with the filtered list and marks the outline stale.
         /// </summary>
         public void dotFiltering()
         {
@@ -66,6 +67,7 @@ namespace Agent.Models
 
             this.Clear();
             this.AddRange(flts);
+            cpRecalcRequired = true;
 
             flts.Clear();
         }
@@ -77,13 +79,15 @@ namespace Agent.Models
         };
         /// <summary>
         /// Builds outpts from the points and caches it until cpRecalcRequired is set again. It also
-        /// rewrites the control points of this stroke and inserts split points into it.
+        /// rewrites the control points of this stroke and inserts split points into it; a rebuild
+        /// first removes the split points of the last build.
         /// </summary>
         public void preprocessPoints(NeoStroke.CurveType curveType = CurveType.Catmullrom)
         {
             if (!cpRecalcRequired) return;
 
             this.outpts.Clear();
+            this.RemoveAll(p => p.isSplit);
 
             var pts = this;
             // With zero or one point there is no direction, so the raw points are used as the
@@ -96,7 +100,7 @@ namespace Agent.Models
             }
 
             // get control points for path
-            this.getControlPoint(pts, true, curveType);
+            this.getControlPoint(pts, false, curveType);
 
             // divide path
             NeoStroke.getSplitPoints(pts, 0.1f, 60);
@@ -355,8 +359,6 @@ namespace Agent.Models
 
         public void copyFrom(NeoStroke other)
         {
-            // clear() empties the points but not outpts, so outline points already held here stay
-            // and the copied ones are appended after them.
             this.clear();
 
             for (int i = 0; i < other.Count; i++)
@@ -381,6 +383,8 @@ namespace Agent.Models
         public void clear()
         {
             this.Clear();
+            this.outpts.Clear();
+            this.cpRecalcRequired = true;
 
             this.uuid = "";
             this.thickness = 1;
@@ -508,6 +512,7 @@ namespace Agent.Models
             NeoPoint newPoint = new NeoPoint(x1234, y1234, 0);
             newPoint.setIn(x123, y123);
             newPoint.setOut(x234, y234);
+            newPoint.isSplit = true;
             return newPoint;
         }
     }
