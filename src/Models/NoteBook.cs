@@ -28,102 +28,99 @@ namespace Agent.Models
         }
 
         /// <summary>
-        /// Reads only the keys that are present, so absent keys leave the property defaults: 0,
-        /// false or null.
+        /// Reads only the keys that are present with a value of the expected type, so absent, null
+        /// or wrong-typed keys leave the property defaults: 0, false or null.
         /// </summary>
         public NoteBook(JsonObject jsonObject)
         {
             if (jsonObject != null)
             {
-                // A wrong-typed value throws inside the Get* call and is swallowed. Fields parsed
-                // before it keep their values, and all later fields stay at their defaults, so the
-                // order of these reads matters.
                 try
                 {
-                    if (jsonObject.ContainsKey(OwnerIdKey))
+                    if (Has(jsonObject, OwnerIdKey, JsonValueType.Number))
                     {
                         // JSON numbers come in as double; the casts truncate toward zero.
                         Owner = (int)(jsonObject.GetNamedNumber(OwnerIdKey));
                     }
 
-                    if (jsonObject.ContainsKey(SectionIDKey))
+                    if (Has(jsonObject, SectionIDKey, JsonValueType.Number))
                     {
                         Section = (int)(jsonObject.GetNamedNumber(SectionIDKey));
                     }
 
-                    if (jsonObject.ContainsKey(NoteIdKey))
+                    if (Has(jsonObject, NoteIdKey, JsonValueType.Number))
                     {
                         Note = (int)(jsonObject.GetNamedNumber(NoteIdKey));
                     }
 
-                    if (jsonObject.ContainsKey(UpdatedKey))
+                    if (Has(jsonObject, UpdatedKey, JsonValueType.Number))
                     {
                         Updated = (long)(jsonObject.GetNamedNumber(UpdatedKey));
                     }
 
-                    if (jsonObject.ContainsKey(TitleKey))
+                    if (Has(jsonObject, TitleKey, JsonValueType.String))
                     {
                         Title = jsonObject.GetNamedString(TitleKey);
                     }
 
-                    if (jsonObject.ContainsKey(IsMaleskineKey))
+                    if (Has(jsonObject, IsMaleskineKey, JsonValueType.Boolean))
                     {
                         isMoleskine = jsonObject.GetNamedBoolean(IsMaleskineKey);
                     }
 
-                    if (jsonObject.ContainsKey(ResourceKey))
+                    if (Has(jsonObject, ResourceKey, JsonValueType.Object))
                     {
                         // Size and file fields are read only from the nested resource object, not
                         // from the top level.
                         JsonObject resource = jsonObject.GetNamedObject(ResourceKey);
 
-                        if (resource.ContainsKey(ThumbnailSizeKey))
+                        if (Has(resource, ThumbnailSizeKey, JsonValueType.Number))
                         {
                             ThumbnailSize = (long)(resource.GetNamedNumber(ThumbnailSizeKey));
                         }
 
-                        if (resource.ContainsKey(ThumbnailKey))
+                        if (Has(resource, ThumbnailKey, JsonValueType.String))
                         {
                             Thumbnail = resource.GetNamedString(ThumbnailKey);
                         }
 
-                        if (resource.ContainsKey(ZipFileSizeKey))
+                        if (Has(resource, ZipFileSizeKey, JsonValueType.Number))
                         {
                             ZipFileSize = (long)(resource.GetNamedNumber(ZipFileSizeKey));
                         }
 
-                        if (resource.ContainsKey(ZipFileKey))
+                        if (Has(resource, ZipFileKey, JsonValueType.String))
                         {
                             this.ZipFile = resource.GetNamedString(ZipFileKey);
                         }
 
-                        if (resource.ContainsKey(ZipImageSizeKey))
+                        if (Has(resource, ZipImageSizeKey, JsonValueType.Number))
                         {
                             this.ZipImageSize = (long)(resource.GetNamedNumber(ZipImageSizeKey));
                         }
 
-                        if (resource.ContainsKey(ZipImageKey))
+                        if (Has(resource, ZipImageKey, JsonValueType.String))
                         {
                             this.ZipImage = resource.GetNamedString(ZipImageKey);
                         }
                     }
 
-                    if (jsonObject.ContainsKey(AppVersionKey))
+                    if (Has(jsonObject, AppVersionKey, JsonValueType.String))
                     {
                         AppVersion = jsonObject.GetNamedString(AppVersionKey);
                     }
 
-                    if (jsonObject.ContainsKey(IsProdctionKey))
+                    if (Has(jsonObject, IsProdctionKey, JsonValueType.Boolean))
                     {
                         isProduction = jsonObject.GetNamedBoolean(IsProdctionKey);
                     }
 
-                    if (jsonObject.ContainsKey(DiUrlKey))
+                    if (Has(jsonObject, DiUrlKey, JsonValueType.String))
                     {
                         diUrl = jsonObject.GetNamedString(DiUrlKey);
                     }
 
-                    if (jsonObject.ContainsKey(DiEndDateKey))
+                    if (Has(jsonObject, DiEndDateKey, JsonValueType.Number))
                     {
                         diEndDate = (long)jsonObject.GetNamedNumber(DiEndDateKey);
                     }
@@ -132,6 +129,14 @@ namespace Agent.Models
                 {
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether json holds key with a value of that type, so that its Get* call does not throw.
+        /// </summary>
+        private static bool Has(JsonObject json, string key, JsonValueType type)
+        {
+            return json.ContainsKey(key) && json.GetNamedValue(key).ValueType == type;
         }
 
         public int Owner

@@ -57,6 +57,11 @@ namespace Windows.Data.Json
         {
             return new JsonArray((JArray)JsonValue.Expect(obj[name], JTokenType.Array));
         }
+
+        public JsonValue GetNamedValue(string name)
+        {
+            return new JsonValue(obj[name] ?? throw new KeyNotFoundException("JSON key not found"));
+        }
     }
 
     public sealed class JsonArray : IEnumerable<JsonValue>
@@ -91,6 +96,23 @@ namespace Windows.Data.Json
             this.token = token;
         }
 
+        public JsonValueType ValueType
+        {
+            get
+            {
+                switch (token.Type)
+                {
+                    case JTokenType.Boolean: return JsonValueType.Boolean;
+                    case JTokenType.Integer:
+                    case JTokenType.Float: return JsonValueType.Number;
+                    case JTokenType.String: return JsonValueType.String;
+                    case JTokenType.Array: return JsonValueType.Array;
+                    case JTokenType.Object: return JsonValueType.Object;
+                    default: return JsonValueType.Null;
+                }
+            }
+        }
+
         public JsonObject GetObject()
         {
             return new JsonObject((JObject)Expect(token, JTokenType.Object));
@@ -108,5 +130,10 @@ namespace Windows.Data.Json
             }
             return token;
         }
+    }
+
+    public enum JsonValueType
+    {
+        Null, Boolean, Number, String, Array, Object
     }
 }

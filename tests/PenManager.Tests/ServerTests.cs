@@ -137,6 +137,18 @@ namespace PenManager.Tests
         }
 
         [Fact]
+        public void ANoteBookWhoseTitleIsNullKeepsTheFieldsAfterIt()
+        {
+            // An entry of the note server's attributes list, read as NoteServerChecker reads it.
+            var book = new NoteBook(Windows.Data.Json.JsonObject.Parse("{\"section_id\": 3, \"owner_id\": 27, \"note_id\": 603, \"title\": null,"
+                + " \"can_msk\": true, \"resource\": {\"zipimage\": \"http://notebook-server.example/v1/notebooks/3_27_603/zipimage.zip\"}}"));
+            Assert.Equal(603, book.Note);
+            Assert.Null(book.Title);
+            Assert.True(book.isMoleskine);
+            Assert.EndsWith("/3_27_603/zipimage.zip", book.ZipImage);
+        }
+
+        [Fact]
         public void ANewerVersionShowsTheNoticeAndAsksToUpdateAndCancelCarriesOn()
         {
             AppFixture.WithServerSettings(settings =>
