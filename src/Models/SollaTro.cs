@@ -446,8 +446,7 @@ namespace Agent.Models
 
             bool isNotePlate = false;
             var myPlate = plateScale.FirstOrDefault(x => x.Key == bookCode);
-            if (myPlate.Key == null || Settings.Instance.PenMode != Settings.PEN_MODE.PEN)
-                dotTimer?.Dispose();
+            dotTimer?.Dispose();
             if (myPlate.Key != null)
             {
                 stroke.Clear();
@@ -460,7 +459,7 @@ namespace Agent.Models
                 driverScaleH = myPlate.Value.h;
 
                 //Timer 기능 사용여부 체크
-                if (Settings.Instance.PenMode == Settings.PEN_MODE.PEN && !dotTimer.Enabled)
+                if (Settings.Instance.PenMode == Settings.PEN_MODE.PEN)
                 {
                     dotTimer = new System.Timers.Timer(timerDelay);
                     dotTimer.Elapsed += new ElapsedEventHandler(OnTimerDot);
