@@ -172,6 +172,21 @@ namespace PenManager.Tests
                 settings["fail"] = new JObject { ["/storage/v1/file?nextPageToken=1"] = new JObject { ["status"] = 502, ["body"] = page } };
             }, Sync);
             Assert.Equal(1L, (long)Scalar("SELECT datapointer FROM strokes WHERE downtime = '" + t + "'"));
+
+            // A fresh database downloads the strokes in pages of one; the second page fails, and the next sync runs.
+            app.UI(() => app.Main.InsertStroke("02:50:4d:00:00:01", NewStroke(2, t + 2, 10f, 20f, 30f, 40f)));
+            Sync();
+            SignIn("btnGoogleLogin", () => Directory.Delete(dir, true));
+            AppFixture.WithServerSettings(settings =>
+            {
+                settings["pageSize"] = 1;
+                settings["fail"] = new JObject { ["/inkstore/v1/handle/" + Settings.Instance.DataHandle + "/data?dataPointer=1"] = new JObject { ["status"] = 502, ["body"] = page } };
+            }, () =>
+            {
+                app.Main.DataSync(true);
+                Assert.Equal(32, Settings.Instance.SyncErrorCode);
+            });
+            Sync();
         }
 
         [Fact]
