@@ -3515,6 +3515,7 @@ namespace Agent
             base.Dispose(disposing);
             fonts.Dispose();
             fontBuffers.ForEach(Marshal.FreeCoTaskMem);
+            fontBuffers.Clear();
         }
 
         #region Windows Form Designer generated code
