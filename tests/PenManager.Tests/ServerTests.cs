@@ -149,9 +149,10 @@ namespace PenManager.Tests
         public void AnErrorPageFromTheServerEndsTheSyncWithItsOwnErrorAndAFailingFileListPageStopsNoUpload()
         {
             SignIn("btnGoogleLogin");
-            const string page = "<html><body>502 Bad Gateway</body></html>";
+            // The stand-in answers the path (with this query) with a proxy's error page.
+            JObject Fail(string path) => new JObject { [path] = new JObject { ["status"] = 502, ["body"] = "<html><body>502 Bad Gateway</body></html>" } };
             AppFixture.WithServerSettings(settings =>
-                settings["fail"] = new JObject { ["/inkstore/v1/handle/" + Settings.Instance.DataHandle + "/data"] = new JObject { ["status"] = 502, ["body"] = page } }, () =>
+                settings["fail"] = Fail("/inkstore/v1/handle/" + Settings.Instance.DataHandle + "/data"), () =>
             {
                 app.Main.DataSync(true);
                 Assert.Equal(100, Settings.Instance.SyncState);
@@ -169,7 +170,7 @@ namespace PenManager.Tests
             AppFixture.WithServerSettings(settings =>
             {
                 settings["pageSize"] = 1;
-                settings["fail"] = new JObject { ["/storage/v1/file?nextPageToken=1"] = new JObject { ["status"] = 502, ["body"] = page } };
+                settings["fail"] = Fail("/storage/v1/file?nextPageToken=1");
             }, Sync);
             Assert.Equal(1L, (long)Scalar("SELECT datapointer FROM strokes WHERE downtime = '" + t + "'"));
 
@@ -180,7 +181,7 @@ namespace PenManager.Tests
             AppFixture.WithServerSettings(settings =>
             {
                 settings["pageSize"] = 1;
-                settings["fail"] = new JObject { ["/inkstore/v1/handle/" + Settings.Instance.DataHandle + "/data?dataPointer=1"] = new JObject { ["status"] = 502, ["body"] = page } };
+                settings["fail"] = Fail("/inkstore/v1/handle/" + Settings.Instance.DataHandle + "/data?dataPointer=1");
             }, () =>
             {
                 app.Main.DataSync(true);
