@@ -970,26 +970,26 @@ namespace Agent
         {
             sentry.AddBreadcrumb("font ready");
 
-            uint fontData1 = 0;
-            var fontData = Resources.NanumBarunGothicBold;
+            uint boldFontCount = 0;
+            var boldFontData = Resources.NanumBarunGothicBold;
 
-            var dataPointer = Marshal.AllocCoTaskMem(fontData.Length);
-            Marshal.Copy(fontData, 0, dataPointer, fontData.Length);
+            var boldFontPointer = Marshal.AllocCoTaskMem(boldFontData.Length);
+            Marshal.Copy(boldFontData, 0, boldFontPointer, boldFontData.Length);
 
-            fonts.AddMemoryFont(dataPointer, Resources.NanumBarunGothicBold.Length);
-            AddFontMemResourceEx(dataPointer, (uint)Resources.NanumBarunGothicBold.Length, IntPtr.Zero, ref fontData1);
-            fontBuffers.Add(dataPointer);
+            fonts.AddMemoryFont(boldFontPointer, Resources.NanumBarunGothicBold.Length);
+            AddFontMemResourceEx(boldFontPointer, (uint)Resources.NanumBarunGothicBold.Length, IntPtr.Zero, ref boldFontCount);
+            fontBuffers.Add(boldFontPointer);
 
-            uint fontData2 = 0;
-            var fontData3 = Resources.NanumBarunGothic;
+            uint regularFontCount = 0;
+            var regularFontData = Resources.NanumBarunGothic;
 
-            var dataPointer1 = Marshal.AllocCoTaskMem(fontData3.Length);
+            var regularFontPointer = Marshal.AllocCoTaskMem(regularFontData.Length);
 
-            Marshal.Copy(fontData3, 0, dataPointer1, fontData3.Length);
+            Marshal.Copy(regularFontData, 0, regularFontPointer, regularFontData.Length);
 
-            fonts.AddMemoryFont(dataPointer1, Resources.NanumBarunGothic.Length);
-            AddFontMemResourceEx(dataPointer1, (uint)Resources.NanumBarunGothic.Length, IntPtr.Zero, ref fontData2);
-            fontBuffers.Add(dataPointer1);
+            fonts.AddMemoryFont(regularFontPointer, Resources.NanumBarunGothic.Length);
+            AddFontMemResourceEx(regularFontPointer, (uint)Resources.NanumBarunGothic.Length, IntPtr.Zero, ref regularFontCount);
+            fontBuffers.Add(regularFontPointer);
 
             largeTitle = new Font(fonts.Families[0], 30f, FontStyle.Bold, GraphicsUnit.Pixel);
             title = new Font(fonts.Families[0], 25f, FontStyle.Bold, GraphicsUnit.Pixel);
