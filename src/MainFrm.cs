@@ -723,7 +723,7 @@ namespace Agent
             }
 
             DebugPrint("handle ID : " + handleRes.handleId);
-            Settings.Instance.DataHandle = (int)handleRes.handleId;
+            Settings.Instance.DataHandle = handleRes.handleId;
 
             if (obj == null)
             {
@@ -1561,7 +1561,7 @@ namespace Agent
 
                     if (symbolExist)
                     {
-                        Page page = bookInfo.Pages[(int)stroke.page] as Page;
+                        Page page = bookInfo.Pages[stroke.page] as Page;
 
                         float width = page.X2 - page.X1 - page.MarginL - page.MarginR;
                         float height = page.Y2 - page.Y1 - page.MarginT - page.MarginB;
@@ -1592,11 +1592,11 @@ namespace Agent
                                 {
                                     if (stroke.page <= totalPageNumber)
                                     {
-                                        pageID = (int)stroke.page;
+                                        pageID = stroke.page;
                                     }
                                     else
                                     {
-                                        pageID = ((int)stroke.page + 1) % totalPageNumber + book.StartPage;
+                                        pageID = (stroke.page + 1) % totalPageNumber + book.StartPage;
                                     }
                                 }
 
