@@ -898,10 +898,9 @@ namespace Agent.Dialogs {
         }
 
         /// <summary>
-        /// Encodes mono 16-bit AAC through Media Foundation. The bitRate argument is used as the
-        /// sample rate.
+        /// Encodes mono 16-bit AAC through Media Foundation at the given sample rate.
         /// </summary>
-        public void WaveToAAC(string waveFileName, string aacFileName, int bitRate = 44100)
+        public void WaveToAAC(string waveFileName, string aacFileName, int sampleRate = 44100)
         {
             // SampleRate values :  11025, 22050, and 44100 were listed
             using (NAudio.Wave.MediaFoundationReader reader = new NAudio.Wave.MediaFoundationReader(waveFileName))
@@ -910,7 +909,7 @@ namespace Agent.Dialogs {
                 mediaType.MajorType = NAudio.MediaFoundation.MediaTypes.MFMediaType_Audio;
                 mediaType.SubType = NAudio.MediaFoundation.AudioSubtypes.MFAudioFormat_AAC;
                 mediaType.BitsPerSample = 16;
-                mediaType.SampleRate = bitRate;
+                mediaType.SampleRate = sampleRate;
                 mediaType.ChannelCount = 1;
                 using (NAudio.Wave.MediaFoundationEncoder encoder = new NAudio.Wave.MediaFoundationEncoder(mediaType))
                 {
