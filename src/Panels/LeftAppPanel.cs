@@ -56,7 +56,7 @@ namespace Agent.Panels
             List<string> listApps = new List<string>();
             // AddApp attaches the help icon by matching the exact name "InkLink". Renaming it here
             // drops the icon.
-            AddApp("InkLink", Properties.Resources.logo_ink_on, Properties.Resources.logo_ink_off, 200);
+            AddApp("InkLink", Properties.Resources.logo_ink_on, Properties.Resources.logo_ink_off, (int)MainFrm.MENU.BTN_INKLINK);
 
             RefreshPanels();
         }

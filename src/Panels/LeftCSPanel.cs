@@ -37,7 +37,7 @@ namespace Agent.Panels
             Size = MainFrm.GetInstance().sizeMenu;
 
             // Id 2 is what MainFrm.SetState receives when this tile is clicked.
-            tileCS = new BaseButton(2);
+            tileCS = new BaseButton((int)MainFrm.MENU.BTN_CS);
             tileCS.SetImage(Properties.Resources.ic_cs_on, Properties.Resources.ic_cs_off);
             // The language is applied first so that Str.SET_FAQ is read in the current language.
             MainFrm.GetInstance().SetLanguage(Settings.Instance.Language, System.Threading.Thread.CurrentThread);

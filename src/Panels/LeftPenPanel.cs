@@ -66,7 +66,7 @@ namespace Agent.Panels
         {
             this.Size = MainFrm.GetInstance().sizeMenu;
 
-            tilePen = new BaseButton(0);
+            tilePen = new BaseButton((int)MainFrm.MENU.BTN_PEN);
             tilePen.SetImage(Properties.Resources.lnb_smartpen_on, Properties.Resources.lnb_smartpen_off);
             tilePen.label.Text = "Smart Pen";
 
@@ -249,7 +249,7 @@ namespace Agent.Panels
             MainFrm.GetInstance().SetLanguage(Settings.Instance.Language, Thread.CurrentThread);
 
             // Pen tiles are numbered from 100 by their position, so the third pen gets 102.
-            BaseButton tile = new BaseButton(100 + listPenData.Count);
+            BaseButton tile = new BaseButton((int)MainFrm.MENU.LEFT_PEN + listPenData.Count);
             tile.Font = MainFrm.GetInstance().c1b;
             tile.Size = MainFrm.GetInstance().sizeLabel;
 

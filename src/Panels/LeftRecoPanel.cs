@@ -38,7 +38,7 @@ namespace Agent.Panels
         {
             this.Size = MainFrm.GetInstance().sizeMenu;
 
-            tileReco = new BaseButton(1);
+            tileReco = new BaseButton((int)MainFrm.MENU.BTN_R100);
             tileReco.SetImage(Properties.Resources.lnb_reco_on, Properties.Resources.lnb_reco_off);
             tileReco.label.Text = "RECO";
             this.Controls.Add(tileReco);

@@ -44,7 +44,7 @@ namespace Agent.Panels
 
         private void SettingPanel_Load(object sender, EventArgs e)
         {
-            tileSetting = new BaseButton(3);
+            tileSetting = new BaseButton((int)MainFrm.MENU.BTN_SETTING);
 
             tileSetting.SetImage(Resources.ic_setting_on, Resources.ic_setting_off);
 

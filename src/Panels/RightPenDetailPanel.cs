@@ -384,7 +384,7 @@ namespace Agent.Panels
                     MainFrm.GetInstance().ShowNotification(Str.DLG_Disconnected, 3000);
                 }
                 // This goes back to the same state as the back button.
-                MainFrm.GetInstance().SetState(0);                
+                MainFrm.GetInstance().SetState((int)MainFrm.MENU.BTN_PEN);                
             }
         }
 
@@ -435,7 +435,7 @@ namespace Agent.Panels
 
         private void btnBack_Click(object sender, EventArgs e)
         {
-            MainFrm.GetInstance().SetState(0);
+            MainFrm.GetInstance().SetState((int)MainFrm.MENU.BTN_PEN);
         }
 
         private void btnNewName_Click(object sender, EventArgs e)
