@@ -285,10 +285,10 @@ namespace Agent.Panels
             {
                 if (listConnecting.Find(x => x == mac) == null)
                 {
-                    // Only pens in penList whose type is 0 are tracked, and a repeated mac is
+                    // Only pens in penList whose type is BT are tracked, and a repeated mac is
                     // ignored.
                     if (MainFrm.GetInstance().penList.Find(x => x.mac == mac) != null &&
-                        (int)MainFrm.GetInstance().penList.Find(x => x.mac == mac).type == 0)
+                        MainFrm.GetInstance().penList.Find(x => x.mac == mac).type == SollaTro.TYPE.BT)
                     {
                         listConnecting.Add(mac);
                     }        
