@@ -293,12 +293,12 @@ namespace Agent.Panels
             // Free share of memory, turned into used space and rounded half up: 37 free of 100
             // gives 63 used, plus 0.5 is 63.5, shown as 63. When both values are 0 the division
             // gives NaN, which counts as 0 free, so the panel shows 100 % used.
-            float percent = ((float)BindedPen.memoryFree / (float)BindedPen.memoryTotal * (float)100.0);
+            float percent = ((float)BindedPen.memoryFree / (float)BindedPen.memoryTotal * 100.0f);
             if (float.IsNaN(percent))
             {
                 percent = 0.0f;
             }
-            percent = ((float)100.0 - percent + 0.5f);
+            percent = (100.0f - percent + 0.5f);
             labelFreeSpace.Text = string.Format("{0} / 100 %", (int)percent);
             labelFreePercent.Text = string.Format("{0} %", (int)percent);
 
