@@ -312,8 +312,7 @@ namespace Agent.Panels
         /// <param name="newSize"></param>
         public void SetSize(Size newSize)
         {
-            Size size = new Size(newSize.Width, newSize.Height);
-            this.Size = size;
+            this.Size = new Size(newSize.Width, newSize.Height);
 
             // The list is 80px narrower, matching 40px side margins, and 240px shorter. E.g.
             // 900x800 gives 820x560.
