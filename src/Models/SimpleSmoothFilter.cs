@@ -175,7 +175,7 @@ namespace Agent.Models
                 // s is twice the triangle area, so s / dl is the distance from p3 to the line
                 // through p1 and p2.
                 float s = Math.Abs((p1.x - p3.x) * (p2.y - p3.y) - (p1.y - p3.y) * (p2.x - p3.x));
-                tmpSum = (float)(s / dl);
+                tmpSum = s / dl;
 
                 if (p1.getDistance(p3) < tl || p2.getDistance(p3) < tl || tmpSum < (tl / 2))
                     return 3;

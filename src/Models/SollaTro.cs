@@ -190,7 +190,7 @@ namespace Agent.Models
                 {
                     dlgScan = new DlgScan();
                     dlgScan.SetParent(this);
-                    dlgScan.Owner = (Form)MainFrm.GetInstance();
+                    dlgScan.Owner = MainFrm.GetInstance();
                     penClient?.StopLEAdvertisementWatcher();
                     penClient?.StartLEAdvertisementWatcher();
 
