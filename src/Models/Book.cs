@@ -56,8 +56,7 @@ namespace Agent.Models
         /// </summary>
         public override string ToString()
         {
-            string l = "section " + Section + ", owner : " + Owner + ", book : " + Note + ", pageCount : " + Page + ", Title : " + Title;
-            return l;
+            return "section " + Section + ", owner : " + Owner + ", book : " + Note + ", pageCount : " + Page + ", Title : " + Title;
         }
 
         /// <summary>
