@@ -172,7 +172,7 @@ namespace Melrirel.Net.HID
             ByteUtil packet = new ByteUtil(Escape);
             // Length 42 = 16 uuid + 2 platform + 16 app version + 8 OS version bytes. 0x01 also
             // equals the pen-level VERSION_REQUEST.
-            packet.Put((byte)Const.PK_STX, false)
+            packet.Put(Const.PK_STX, false)
                 .Put((byte)CmdDongle.CONNECT_REQUEST)	// cmd = 0x01,
                 .PutShort(42)	// length = 42
                 .PutNull(16)	// uuid = null;
@@ -180,7 +180,7 @@ namespace Melrirel.Net.HID
                 .Put((byte)0x01)	// Window
                 .Put(Encoding.UTF8.GetBytes(appVersion), 16)	// appname
                 .Put(Encoding.UTF8.GetBytes("2.18"), 8)	// os version
-                .Put((byte)Const.PK_ETX, false);
+                .Put(Const.PK_ETX, false);
             Send(packet.ToArray());
         }
 
@@ -196,10 +196,10 @@ namespace Melrirel.Net.HID
         public void SetCalibrationStart()
         {
             ByteUtil packet = new ByteUtil(Escape);
-            packet.Put((byte)Const.PK_STX, false)
+            packet.Put(Const.PK_STX, false)
                 .Put((byte)CmdDongle.SET_CALIBRATION_MODE_REQUEST)
                 .PutShort(0)
-                .Put((byte)Const.PK_ETX, false);
+                .Put(Const.PK_ETX, false);
 
             serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
             Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
@@ -208,10 +208,10 @@ namespace Melrirel.Net.HID
         public void SetCalibrationEnd()
         {
             ByteUtil packet = new ByteUtil(Escape);
-            packet.Put((byte)Const.PK_STX, false)
+            packet.Put(Const.PK_STX, false)
                 .Put((byte)CmdDongle.EXIT_CALIBRATION_MODE_REQUEST)
                 .PutShort(0)
-                .Put((byte)Const.PK_ETX, false);
+                .Put(Const.PK_ETX, false);
 
             serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
             Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
@@ -226,11 +226,11 @@ namespace Melrirel.Net.HID
             if (dots == null)
             {
                 ByteUtil reset = new ByteUtil(Escape);
-                reset.Put((byte)Const.PK_STX, false)
+                reset.Put(Const.PK_STX, false)
                     .Put((byte)CmdDongle.SETUP_CALIBRATION_REQUEST)
                     .PutShort(44)
                     .PutNull(44)
-                    .Put((byte)Const.PK_ETX, false);
+                    .Put(Const.PK_ETX, false);
                 serialPort?.Write(reset.ToArray(), 0, reset.ToArray().Length);
                 Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(reset.ToArray()) + ")");
                 return;
@@ -243,7 +243,7 @@ namespace Melrirel.Net.HID
             ByteUtil packet = new ByteUtil(Escape);
             // Payload 44 = 4 section/owner + 4 note + 4 page + 8 coordinates × 4. Coordinates are
             // scaled by 100 and truncated: 12.345 → 1234.
-            packet.Put((byte)Const.PK_STX, false)
+            packet.Put(Const.PK_STX, false)
                 .Put((byte)CmdDongle.SETUP_CALIBRATION_REQUEST)
                 .PutShort(44)
                 .Put(temp[0])
@@ -260,7 +260,7 @@ namespace Melrirel.Net.HID
                 .PutInt((int)(dots[2].Y * 100))
                 .PutInt((int)(dots[3].X * 100))
                 .PutInt((int)(dots[3].Y * 100))
-                .Put((byte)Const.PK_ETX, false);
+                .Put(Const.PK_ETX, false);
 
             serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
             Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
@@ -328,7 +328,7 @@ namespace Melrirel.Net.HID
                     string[] splitVersion = appVersion.Split('.');
 
                     ByteUtil packet = new ByteUtil(Escape);
-                    packet.Put((byte)Const.PK_STX, false)
+                    packet.Put(Const.PK_STX, false)
                         .Put((byte)CmdDongle.CONNECT_REQUEST)
                         .PutShort(8)
                         .Put((byte)int.Parse(splitVersion[0]))
@@ -339,7 +339,7 @@ namespace Melrirel.Net.HID
                         .Put((byte)0)
                         .Put((byte)0)
                         .Put((byte)0)
-                        .Put((byte)Const.PK_ETX, false);
+                        .Put(Const.PK_ETX, false);
 
                     serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
                     Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
@@ -478,7 +478,7 @@ namespace Melrirel.Net.HID
             var packet = new ByteUtil(Escape);
             // The length is escaped; the inner bytes are already escaped, so they go in with
             // escape = false, as a second pass would double every 7d.
-            packet.Put((byte)Const.PK_STX, false)
+            packet.Put(Const.PK_STX, false)
                 .Put((byte)CmdDongle.SEND_TO_PEN_REQUEST)
                 .PutShort((short)byteArray.Length);
             // ignore escaping for STX cmd ETX 
@@ -490,7 +490,7 @@ namespace Melrirel.Net.HID
             }
 
             packet.Put((byte)0x7d, false).Put((byte)0xe1);
-            packet.Put((byte)Const.PK_ETX, false);
+            packet.Put(Const.PK_ETX, false);
             serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
             Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
         }
@@ -548,11 +548,11 @@ namespace Melrirel.Net.HID
             {
                 // The two zero bytes form a zero length field.
                 case CmdDongle.CONNECT_RESPONSE:
-                    packet.Put((byte)Const.PK_STX, false)
+                    packet.Put(Const.PK_STX, false)
                         .Put((byte)CmdDongle.PEN_CONNECTION_INFO_REQUEST)
                         .Put((byte)0)
                         .Put((byte)0)
-                        .Put((byte)Const.PK_ETX, false);
+                        .Put(Const.PK_ETX, false);
                     serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
                     Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
                     break;
@@ -565,11 +565,11 @@ namespace Melrirel.Net.HID
                     if (readData[5] != 0x03) // penStatus
                     {
                         Thread.Sleep(3000);
-                        packet.Put((byte)Const.PK_STX, false)
+                        packet.Put(Const.PK_STX, false)
                         .Put((byte)CmdDongle.PEN_CONNECTION_INFO_REQUEST)
                         .Put((byte)0)
                         .Put((byte)0)
-                        .Put((byte)Const.PK_ETX, false);
+                        .Put(Const.PK_ETX, false);
                         serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
                         Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
                     }
@@ -582,11 +582,11 @@ namespace Melrirel.Net.HID
                 case CmdDongle.FROM_PEN_EVENT: // to pc app
                     byte[] subBytes = SplitData(readData);
                     PenController.OnDataReceived(subBytes);
-                    packet.Put((byte)Const.PK_STX, false)
+                    packet.Put(Const.PK_STX, false)
                         .Put((byte)CmdDongle.FROM_PEN_EVENT_RESPONSE)
                         .Put((byte)0)
                         .PutShort(0)
-                        .Put((byte)Const.PK_ETX, false);
+                        .Put(Const.PK_ETX, false);
                     serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
                     Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
                     break;
