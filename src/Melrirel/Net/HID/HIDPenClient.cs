@@ -271,8 +271,8 @@ namespace Melrirel.Net.HID
         /// </summary>
         private byte[] Escape(byte input)
         {
-            if (input == 0xc0 || input == 0xc1 || input == 0x7d)
-                return new byte[] { 0x7d, (byte)(input ^ 0x20) };
+            if (input == Const.PK_STX || input == Const.PK_ETX || input == Const.PK_DLE)
+                return new byte[] { Const.PK_DLE, (byte)(input ^ 0x20) };
             else
                 return new byte[] { input };
         }
@@ -282,7 +282,7 @@ namespace Melrirel.Net.HID
             var ret = new ByteUtil(null);
             for (int i = 0; i < input.Length - 1; i++)
             {
-                if (input[i] == 0x7d)
+                if (input[i] == Const.PK_DLE)
                 {
                     if (input[i + 1] == 0xe0 || input[i + 1] == 0xe1)
                     {
@@ -483,13 +483,13 @@ namespace Melrirel.Net.HID
                 .PutShort((short)byteArray.Length);
             // ignore escaping for STX cmd ETX 
 
-            packet.Put((byte)0x7d, false).Put((byte)0xe0);
+            packet.Put(Const.PK_DLE, false).Put((byte)0xe0);
             for (int i = 1; i < byteArray.Length - 1; i++)
             {
                 packet.Put(byteArray[i], false);
             }
 
-            packet.Put((byte)0x7d, false).Put((byte)0xe1);
+            packet.Put(Const.PK_DLE, false).Put((byte)0xe1);
             packet.Put(Const.PK_ETX, false);
             serialPort?.Write(packet.ToArray(), 0, packet.ToArray().Length);
             Console.WriteLine("COM Port Data, send (" + BitConverter.ToString(packet.ToArray()) + ")");
@@ -505,7 +505,7 @@ namespace Melrirel.Net.HID
             ret.Put(Const.PK_STX, false);
 
             int start = 0;
-            switch ((CmdDongle)readData[1])
+            switch ((CmdDongle)readData[Const.PK_POS_CMD])
             {
                 case CmdDongle.FROM_PEN_EVENT:
                     start = 6;
@@ -520,7 +520,7 @@ namespace Melrirel.Net.HID
             bool jump = false;
             for (int i = start; i < readData.Length - 3; i++)
             {
-                if (readData[i] == 0x7d)
+                if (readData[i] == Const.PK_DLE)
                 {
                     jump = true;
                     continue;
@@ -544,7 +544,7 @@ namespace Melrirel.Net.HID
         {
             ByteUtil packet = new ByteUtil(Escape);
 
-            switch ((CmdDongle)readData[1])
+            switch ((CmdDongle)readData[Const.PK_POS_CMD])
             {
                 // The two zero bytes form a zero length field.
                 case CmdDongle.CONNECT_RESPONSE:
@@ -558,7 +558,7 @@ namespace Melrirel.Net.HID
                     break;
                 case CmdDongle.PEN_CONNECTION_INFO_RESPONSE:
                     // A non-zero result ends the handshake here.
-                    if (readData[2] != 0x00) // result 실패
+                    if (readData[Const.PK_POS_RESULT] != 0x00) // result 실패
                         break;
                     // Other statuses re-query every 3 s until 0x03 arrives; the sleep also blocks
                     // reading of all frames.
