@@ -80,8 +80,8 @@ namespace Agent.InkServer
             if (responseData == null)
                 return null;
 
-            UserDatahandleRes uberDatahandleRes = JsonConvert.DeserializeObject<UserDatahandleRes>(responseData);
-            return uberDatahandleRes;
+            UserDatahandleRes userDatahandleRes = JsonConvert.DeserializeObject<UserDatahandleRes>(responseData);
+            return userDatahandleRes;
 
         }
 
@@ -102,8 +102,8 @@ namespace Agent.InkServer
             if (responseData == null)
                 return null;
 
-            UserDatahandleRes uberDatahandleRes = JsonConvert.DeserializeObject<UserDatahandleRes>(responseData);
-            return uberDatahandleRes;
+            UserDatahandleRes userDatahandleRes = JsonConvert.DeserializeObject<UserDatahandleRes>(responseData);
+            return userDatahandleRes;
         }
 
         public int UpdateHandle(int handle_id, string dataPointer)
@@ -136,10 +136,10 @@ namespace Agent.InkServer
             if (responseData == null)
                 return -1;
 
-            UserDatahandleRes uberDatahandleRes = JsonConvert.DeserializeObject<UserDatahandleRes>(responseData);
-            if (uberDatahandleRes.handleId != -1)
+            UserDatahandleRes userDatahandleRes = JsonConvert.DeserializeObject<UserDatahandleRes>(responseData);
+            if (userDatahandleRes.handleId != -1)
             {
-                return uberDatahandleRes.handleId;
+                return userDatahandleRes.handleId;
             }
 
             return -1;
