@@ -213,9 +213,9 @@ namespace Agent.InkServer
             if (responseData == null)
                 return null;
 
-            UserDataUploadResList responseData2 = JsonConvert.DeserializeObject<UserDataUploadResList>(responseData);
+            UserDataUploadResList uploadResList = JsonConvert.DeserializeObject<UserDataUploadResList>(responseData);
 
-            return responseData2;
+            return uploadResList;
         }
 
         public UserDataDownloadResList DownloadData(int handle_id, string dataPointer = null)
@@ -241,9 +241,9 @@ namespace Agent.InkServer
             if (responseData == null)
                 return null;
 
-            UserDataDownloadResList responseData2 = JsonConvert.DeserializeObject<UserDataDownloadResList>(responseData);
+            UserDataDownloadResList downloadResList = JsonConvert.DeserializeObject<UserDataDownloadResList>(responseData);
 
-            return responseData2;
+            return downloadResList;
         }
 
         public bool UpdateDataPointer(int newDataPointer, int handle_id)
@@ -321,10 +321,10 @@ namespace Agent.InkServer
 
                     if (resultJson.TryGetValue("nextPageToken", out JToken uri) && (string)uri != null)
                     {
-                        var result2 = GetFileList((string)uri);
-                        if (result2 == null)
+                        var nextPageFiles = GetFileList((string)uri);
+                        if (nextPageFiles == null)
                             return null;
-                        fileList.AddRange(result2);
+                        fileList.AddRange(nextPageFiles);
                     }
 
                     return fileList;
