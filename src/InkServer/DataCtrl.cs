@@ -198,17 +198,17 @@ namespace Agent.InkServer
 
             string url = "https://" + InkConfig.serverURL + handleEndpoint + "/" + handle_id + sendDataEndPoint;
 
-            System.Net.HttpWebRequest getHandleDataRequest = (HttpWebRequest)WebRequest.Create(url);
-            getHandleDataRequest.Method = "POST";
-            getHandleDataRequest.ContentType = "application/json";
-            getHandleDataRequest.Headers.Add("Authorization", "Bearer " + accessToken);
+            System.Net.HttpWebRequest dataRequest = (HttpWebRequest)WebRequest.Create(url);
+            dataRequest.Method = "POST";
+            dataRequest.ContentType = "application/json";
+            dataRequest.Headers.Add("Authorization", "Bearer " + accessToken);
 
-            using (var sw = new StreamWriter(getHandleDataRequest.GetRequestStream()))
+            using (var sw = new StreamWriter(dataRequest.GetRequestStream()))
             {
                 sw.Write(data);
             }
 
-            string responseData = GetResponse(getHandleDataRequest);
+            string responseData = GetResponse(dataRequest);
 
             if (responseData == null)
                 return null;
@@ -231,12 +231,12 @@ namespace Agent.InkServer
             if (dataPointer != null)
                 url += "?dataPointer=" + dataPointer;
 
-            HttpWebRequest getHandleDataRequest = (HttpWebRequest)WebRequest.Create(url);
-            getHandleDataRequest.Method = "GET";
-            getHandleDataRequest.ContentType = "application/json";
-            getHandleDataRequest.Headers.Add("Authorization", "Bearer " + accessToken);
+            HttpWebRequest dataRequest = (HttpWebRequest)WebRequest.Create(url);
+            dataRequest.Method = "GET";
+            dataRequest.ContentType = "application/json";
+            dataRequest.Headers.Add("Authorization", "Bearer " + accessToken);
 
-            var responseData = GetResponse(getHandleDataRequest);
+            var responseData = GetResponse(dataRequest);
 
             if (responseData == null)
                 return null;
@@ -319,9 +319,9 @@ namespace Agent.InkServer
                         fileList.Add((string)element["fileName"]);
                     }
 
-                    if (resultJson.TryGetValue("nextPageToken", out JToken uri) && (string)uri != null)
+                    if (resultJson.TryGetValue("nextPageToken", out JToken nextPageToken) && (string)nextPageToken != null)
                     {
-                        var nextPageFiles = GetFileList((string)uri);
+                        var nextPageFiles = GetFileList((string)nextPageToken);
                         if (nextPageFiles == null)
                             return null;
                         fileList.AddRange(nextPageFiles);
@@ -373,22 +373,22 @@ namespace Agent.InkServer
 
             string url = "https://" + InkConfig.serverURL + storageEndPoint;
 
-            HttpWebRequest putRequest = (HttpWebRequest)WebRequest.Create(url);
-            putRequest.Headers.Add("Authorization", "Bearer " + accessToken);
-            putRequest.ContentType = "application/x-www-form-urlencoded";
+            HttpWebRequest urlRequest = (HttpWebRequest)WebRequest.Create(url);
+            urlRequest.Headers.Add("Authorization", "Bearer " + accessToken);
+            urlRequest.ContentType = "application/x-www-form-urlencoded";
 
             string postData = "fileName=" + Uri.EscapeDataString(filename) + "&mimeType=" + Uri.EscapeDataString(mimeType);
             byte[] data = Encoding.UTF8.GetBytes(postData);
 
-            putRequest.Method = "POST";
+            urlRequest.Method = "POST";
 
-            putRequest.ContentLength = data.Length;
-            Stream newStream = putRequest.GetRequestStream();
+            urlRequest.ContentLength = data.Length;
+            Stream newStream = urlRequest.GetRequestStream();
 
             newStream.Write(data, 0, data.Length);
             newStream.Close();
 
-            string responseData = GetResponse(putRequest);
+            string responseData = GetResponse(urlRequest);
 
             if (responseData == null)
                 return null;
@@ -409,12 +409,12 @@ namespace Agent.InkServer
 
             string url = "https://" + InkConfig.serverURL + storageEndPoint + "/" + filename;
 
-            HttpWebRequest putRequest = (HttpWebRequest)WebRequest.Create(url);
-            putRequest.Headers.Add("Authorization", "Bearer " + accessToken);
-            putRequest.Method = "GET";
+            HttpWebRequest urlRequest = (HttpWebRequest)WebRequest.Create(url);
+            urlRequest.Headers.Add("Authorization", "Bearer " + accessToken);
+            urlRequest.Method = "GET";
 
 
-            string responseData = GetResponse(putRequest);
+            string responseData = GetResponse(urlRequest);
 
             if (responseData == null)
                 return null;
@@ -549,12 +549,12 @@ namespace Agent.InkServer
 
             string url = "https://" + InkConfig.serverURL + storageEndPoint + "/" + filename;
 
-            System.Net.HttpWebRequest getHandleRequest = (HttpWebRequest)WebRequest.Create(url);
-            getHandleRequest.Method = "DELETE";
-            getHandleRequest.ContentType = "application/json";
-            getHandleRequest.Headers.Add("Authorization", "Bearer " + accessToken);
+            System.Net.HttpWebRequest deleteRequest = (HttpWebRequest)WebRequest.Create(url);
+            deleteRequest.Method = "DELETE";
+            deleteRequest.ContentType = "application/json";
+            deleteRequest.Headers.Add("Authorization", "Bearer " + accessToken);
 
-            var responseData = GetResponse(getHandleRequest);
+            var responseData = GetResponse(deleteRequest);
 
             if (responseData == null)
                 return false;
